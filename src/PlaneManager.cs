@@ -53,6 +53,7 @@ public class PlaneManager : MonoBehaviour
 		// Must run before any ResetPlanePositions, or models are moved to zero position and
 		// identity rotation.
 		SetOriginalPlanePositions ();
+		GeneratePlaneList ();
     }
 
 	/// <summary>

@@ -273,8 +273,8 @@ public class PlanePartHandler : MonoBehaviour
 
 	private bool HasInitialized = false;
 	/// <summary>
-	/// The setter is public and nothing in this class writes it, so its value depends entirely on
-	/// outside callers.
+	/// The mass of the root part's rigidbody, set in Start; the lift of FlightHandler and
+	/// AIFlightHandler scales with it.
 	/// </summary>
 	public float TotalRigidbodyMass
 	{
@@ -529,6 +529,7 @@ public class PlanePartHandler : MonoBehaviour
 	private void Start()
 	{
 		InvokeOnAllParts("InitializePart", new object[] { RootPart, UniquePlaneID, IsPlayerControlledPlane});
+		TotalRigidbodyMass = RootPart.GetComponent<Rigidbody>().mass;
 		HasInitialized = true;
 	}
 

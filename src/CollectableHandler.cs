@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks a "Collectable" tagged object; FlightHandler.PlaneCollisionEnter collects it.
+/// </summary>
+public class CollectableHandler : MonoBehaviour
+{
+	public enum CollectableType
+	{
+		Star,
+		Ring
+	}
+
+	public CollectableType Type;
+	/// <summary>Index of the ring in LevelManager.CollectableRings and of its minimap marker.</summary>
+	public int RingID;
+	public bool IsStartingRing;
+}

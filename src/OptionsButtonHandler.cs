@@ -1,0 +1,38 @@
+using UnityEngine;
+
+/// <summary>
+/// An options screen button. A tap asks OptionsButtonManager to flip its setting; the manager
+/// calls ToggleState to show the result. Taps behave as MenuButtonHandler's: on press, one per
+/// second, with a click or deny sound and haptic feedback.
+/// </summary>
+public class OptionsButtonHandler : MonoBehaviour
+{
+	public OptionsButtonManager.ButtonAction CurrentButtonAction;
+	public UISprite ButtonSprite;
+
+	private bool IsEnabled;
+	private float SelfButtonLastClick;
+
+	public void ToggleState(bool Enabled)
+	{
+		IsEnabled = Enabled;
+		ButtonSprite.spriteName = Enabled ? OptionsButtonManager.Instance.EnabledSpriteName : OptionsButtonManager.Instance.DisabledSpriteName;
+	}
+
+	void OnPress(bool IsDown)
+	{
+		if (IsDown == false)
+			return;
+
+		if ((Time.timeSinceLevelLoad - SelfButtonLastClick) >= 1f)
+			SelfButtonLastClick = Time.timeSinceLevelLoad;
+		else
+			return;
+
+		// An active button in a one-active group is asked to disable, which the manager refuses.
+		bool ClickSuccess = OptionsButtonManager.Instance.SetButton(CurrentButtonAction, !IsEnabled);
+
+		SoundManager.Instance.PlaySound(ClickSuccess ? SoundManager.SoundList.MenuButtonClick : SoundManager.SoundList.MenuButtonDeny, 1f, 1f, false);
+		JarLoader.DoHapticFeedback(3);
+	}
+}

@@ -1,0 +1,6 @@
+// Stand-in for ProFlare's ProFlare: one lens flare, data only.
+using UnityEngine;
+
+public class ProFlare : MonoBehaviour
+{
+}

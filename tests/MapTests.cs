@@ -1,0 +1,115 @@
+// The map: minimap, HD map download and removal, chunk streaming.
+using UnityEngine;
+using Xunit;
+using State = MapChunkDataStorageY.ChunkStates;
+
+public class MapTests
+{
+	static MapChunkDataStorageY Chunk(int x, int y) => MapChunkManager.Instance.MapChunk.X[x].Y[y];
+
+	static Transform Marker(string name) => Game.Find("Marker " + name).transform;
+
+	// ---- jobs ----
+
+	[Fact]
+	public void MinimapMarkersFollowThePlaneAndTheZoom()
+	{
+		Play.Start();
+		Play.Fly(0);
+
+		// The destination 4200 away sits on the minimap's edge as an off-screen arrow.
+		Transform zone = Marker("LandingZone 0");
+		Assert.Equal(MinimapManager.Instance.MinimapRadius, zone.localPosition.magnitude, 2);
+		Assert.Equal("DefaultOffScreen", zone.GetComponent<UISprite>().spriteName);
+		Assert.Equal(Vector3.zero, Marker("SelfMarker 0").localPosition);
+
+		Play.Place(200, Play.Height, 3300);
+		Play.Do("wait 1");
+		Assert.Equal("LandingZone", zone.GetComponent<UISprite>().spriteName);
+		Assert.True(zone.localPosition.magnitude < MinimapManager.Instance.MinimapRadius);
+		Transform minimapCamera = MinimapCamera.Instance.transform;
+		Assert.Equal(200f, minimapCamera.position.x, 1);
+		Assert.Equal(3300f, minimapCamera.position.z, 1);
+
+		Play.Do("tap MinimapZoomIn");
+		Assert.Equal(2f, MinimapManager.Instance.ZoomLevel);
+		Assert.Equal(200f, MinimapCamera.Instance.SelfCamera.orthographicSize);
+		Assert.Equal("DefaultOffScreen", zone.GetComponent<UISprite>().spriteName);
+		Play.Do("tap MinimapZoomOut", "tap MinimapZoomOut");
+		Assert.Equal(8f, MinimapManager.Instance.ZoomLevel);
+	}
+
+	[Fact]
+	public void HDMapDownloadsAndIsRemovedAgain()
+	{
+		Play.Start();
+		Play.Do("tap Options", "tap DownloadHDMap");
+		Assert.Contains("[QuestionTitle] Download High Quality Map?", Game.Screen());
+
+		Assert.Contains("[MessageTitle] Download started!", Play.Do("tap QuestionPopupYes"));
+		string screen = Play.Do("wait 5");
+		Assert.True(MapChunkManager.Instance.IsHDMapAvailable);
+		Assert.True(SaveDataManager.Instance.PlayerAnalytics.HasDownloadedHDMap);
+		Assert.Contains("RemoveHDMap", screen);
+		Assert.DoesNotContain("DownloadHDMap", screen);
+		Assert.DoesNotContain("DownloadProgressLabel", screen);
+
+		Play.Do("tap RemoveHDMap");
+		screen = Play.Do("tap QuestionPopupYes");
+		Assert.False(MapChunkManager.Instance.IsHDMapAvailable);
+		Assert.False(SaveDataManager.Instance.PlayerAnalytics.HasDownloadedHDMap);
+		Assert.Contains("DownloadHDMap", screen);
+	}
+
+	[Fact]
+	public void ChunksNearThePlaneLoadAndFarOnesUnload()
+	{
+		Play.Start();
+		Play.Fly(0);
+		Play.Do("wait 2");
+
+		// The plane sits between chunks 3 and 4 on both axes (centres at +-5250).
+		Assert.Equal(State.HighQuality, Chunk(3, 4).ChunkState);
+		Assert.Equal(State.HighQuality, Chunk(4, 4).ChunkState);
+		Assert.Equal(State.LowQuality, Chunk(0, 0).ChunkState);
+
+		Play.Place(36750, Play.Height, 36750);
+		Play.Do("wait 3");
+		Assert.Equal(State.HighQuality, Chunk(0, 0).ChunkState);
+		Assert.Equal(State.LowQuality, Chunk(3, 4).ChunkState);
+		Assert.Same(Chunk(3, 4).CachedLowQualityChunkObject, Chunk(3, 4).ChunkObject);
+	}
+
+	// ---- rules ----
+
+	[Fact]
+	public void WithTheHDMapNearChunksLoadInHD()
+	{
+		Play.Start();
+		Play.Do("tap Options", "tap DownloadHDMap", "tap QuestionPopupYes", "wait 5", "tap Back");
+		Play.Fly(0);
+		Play.Do("wait 2");
+
+		Assert.Equal(State.HighDefinition, Chunk(4, 4).ChunkState);
+		Assert.StartsWith("HD X4 Y4", Chunk(4, 4).ChunkObject.name);
+		Assert.Equal(State.LowQuality, Chunk(0, 0).ChunkState);
+	}
+
+	[Fact]
+	public void FailedDownloadSaysSoAndKeepsTheStandardMap()
+	{
+		Play.Start(null, mapServerOnline: false);
+		string screen = Play.Do("tap Options", "tap DownloadHDMap", "tap QuestionPopupYes", "wait 3");
+		Assert.Contains("[MessageTitle] Download started!", screen);
+		// The failure is a persistent message: it waits until the one shown is closed.
+		screen = Play.Do("tap CloseMessagePopup");
+
+		Assert.Contains("Failed to download map..", Play.Printed);
+		Assert.Contains("[MessageTitle] Download Failed!", screen);
+		Assert.False(MapChunkManager.Instance.IsHDMapAvailable);
+		Assert.False(MapChunkManager.Instance.IsHDMapDownloading);
+		Assert.False(SaveDataManager.Instance.PlayerAnalytics.HasDownloadedHDMap);
+		Assert.Contains("DownloadHDMap", screen);
+		Assert.DoesNotContain("DownloadProgressLabel", screen);
+	}
+}
