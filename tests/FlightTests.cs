@@ -220,7 +220,38 @@ public class FlightTests
 		float left = (Play.Plane.EnginePercent - target) / (before - target);
 		float rate = (1f - (float)Math.Pow(left, 1.0 / 51)) / (config.AccelerationSpeed * 0.02f);
 		float expected = (float)typeof(PlaneConfig).GetField(rateField).GetValue(config);
-		Assert.InRange(rate, expected * 0.85f, expected * 1.15f);
+		Assert.InRange(rate, expected * 0.9f, expected * 1.1f);
+	}
+
+	[Fact]
+	public void DroppingOntoTheGroundIsAHardLanding()
+	{
+		Play.Start();
+		Play.Fly(0);
+		Play.Place(0, 30, 0);
+
+		string screen = Play.Do("wait 4");
+		Assert.Contains("event: Landed too hard", Play.Printed);
+		Assert.True(FM.IsCrashed);
+		Assert.Contains("[FailReason] Plane crashed", screen);
+	}
+
+	[Fact]
+	public void SlowSteepClimbStallsTheEngine()
+	{
+		Play.Start();
+		Play.Fly(0);
+		Play.Do("tap EngineToggle");
+		Transform body = Play.Plane.SelfRigidbody.transform;
+		Play.Place(0, 300, 0);
+		body.rotation = Quaternion.Euler(-30, 0, 0);
+		Play.Plane.SelfRigidbody.velocity = body.forward * 40;
+
+		Play.Do("wait 1");
+		Assert.True(Play.Plane.IsStalled);
+		Assert.False(FM.IsEngineStarted);
+		Assert.Contains("Engine Stalled! Lower pitch and restart engine!", Play.Log);
+		Assert.True(Play.Sound(Sound.TooFast).isPlaying);
 	}
 
 	[Fact]

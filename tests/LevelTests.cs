@@ -8,11 +8,14 @@ public class LevelTests
 {
 	static LevelManager LM => LevelManager.Instance;
 
-	/// <summary>Puts the plane just short of the starting ring (0, 40, 900), heading through it.</summary>
-	static void FlyThroughTheStartingRing()
+	/// <summary>Puts the level's first ring ahead of the plane on the runway's line and the plane just short of it, heading through.</summary>
+	static GameObject FlyThroughARing()
 	{
-		Play.Place(0, 40, 880);
+		GameObject ring = LM.CollectableRings[0];
+		ring.transform.position = new Vector3(0, 40, 600);
+		Play.Place(0, 40, 580);
 		Play.Plane.SelfRigidbody.velocity = new Vector3(0, 0, 60);
+		return ring;
 	}
 
 	// ---- jobs ----
@@ -46,7 +49,7 @@ public class LevelTests
 	{
 		Play.Start();
 		Play.Fly(0);
-		FlyThroughTheStartingRing();
+		GameObject ring = FlyThroughARing();
 
 		string screen = Play.Do("wait 1");
 		Assert.Equal(1, SaveDataManager.Instance.PlayerAnalytics.TotalRingsCollected);
@@ -54,7 +57,7 @@ public class LevelTests
 		Assert.Contains("Ring collected! (1 / 100)", Play.Log);
 		Assert.Contains("[MessageTitle] Collectable Rings!", screen);
 		Assert.Contains("[RingCount] 1 / 100", screen);
-		Assert.Null(Game.Find("StartingRing"));
+		Assert.False(ring.activeSelf);
 	}
 
 	[Fact]
@@ -154,7 +157,7 @@ public class LevelTests
 		SaveDataManager.Instance.PlayerAnalytics.TotalRingsCollected = before;
 		Play.Fly(0);
 		Assert.Equal(100 - before, LM.CollectableRings.Count);
-		FlyThroughTheStartingRing();
+		FlyThroughARing();
 
 		string screen = Play.Do("wait 1");
 		Assert.Equal(before + 1, SaveDataManager.Instance.PlayerAnalytics.TotalRingsCollected);

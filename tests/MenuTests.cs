@@ -140,6 +140,17 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void ScrollingTheOptionsToTheBottomIsLoggedOncePerOpening()
+	{
+		Play.Start();
+		Play.Do("tap Options", "drag OptionsScrollBar 0 -100", "drag OptionsScrollBar 0 50", "drag OptionsScrollBar 0 -50");
+		Assert.Single(Regex.Matches(Play.Printed, "Options Scrolled Bottom"));
+
+		Play.Do("tap Back", "tap Options", "drag OptionsScrollBar 0 50", "drag OptionsScrollBar 0 -50");
+		Assert.Equal(2, Regex.Matches(Play.Printed, "Options Scrolled Bottom").Count);
+	}
+
+	[Fact]
 	public void ScreensOpenFromTheQueueAndBackClosesTheNewest()
 	{
 		Play.Start();

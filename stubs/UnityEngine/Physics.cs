@@ -337,8 +337,9 @@ namespace UnityEngine
 			return n;
 		}
 
-		/// <summary>Both colliders and the body are still there: as in the engine, no message is sent for a collider disabled, deactivated or destroyed.</summary>
-		static bool Alive(Key k) => k.a.Live && k.b.Live && !k.body.destroyed && k.body.go.activeInHierarchy;
+		/// <summary>Both colliders and the body are still there: no message is sent for a collider disabled, deactivated or destroyed (also by a Destroy still pending).</summary>
+		static bool Alive(Key k) => k.a.Live && k.b.Live && !k.body.destroyed && k.body.go.activeInHierarchy
+			&& !Engine.pendingDestroy.Contains(k.a.go) && !Engine.pendingDestroy.Contains(k.b.go);
 
 		static bool Touching(Bounds a, Bounds b)
 		{
