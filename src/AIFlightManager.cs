@@ -141,7 +141,7 @@ public class AIFlightManager : MonoBehaviour {
 	public void StartLevel() {
 		//Reset last used spawn positions
 		//Randomize spawn points
-		RemainingAIPlaneSpawnLocations = AIWaypointPositions;
+		RemainingAIPlaneSpawnLocations = new List<Vector3>(AIWaypointPositions);
 
 		List<Vector3> ShuffledRemainingAIplaneSpawnLocations = new List<Vector3>();
 		ShuffledRemainingAIplaneSpawnLocations = RemainingAIPlaneSpawnLocations;

@@ -142,9 +142,9 @@ public class FlightTests
 		Play.Start();
 		Play.Fly(0);
 
-		Assert.Contains("[PlaneStrength] X1", Play.Do("key Escape"));
+		Assert.Contains("[PlaneStrength] X1\n", Play.Do("key Escape"));
 		Assert.Contains("[PlaneStrength] X1.5", Play.Do("tap RaisePlaneStrengthMultiplier"));
-		Assert.Contains("[PlaneStrength] X1", Play.Do("tap LowerPlaneStrengthMultiplier"));
+		Assert.Contains("[PlaneStrength] X1\n", Play.Do("tap LowerPlaneStrengthMultiplier"));
 		// Paused time stands still, so a button takes its next tap after a resume.
 		Assert.Contains("[PlaneStrength] X0.5", Play.Do("tap ResumeGame", "key Escape", "tap LowerPlaneStrengthMultiplier"));
 		Assert.Contains("[PlaneStrength] X0.5", Play.Do("tap ResumeGame", "key Escape", "tap LowerPlaneStrengthMultiplier"));

@@ -69,8 +69,9 @@ public class LevelTests
 		Vector3 spawn = ai.CachedPlanePosition, player = Play.Plane.CachedPlanePosition;
 		Assert.InRange(Vector3.Distance(new Vector3(spawn.x, 0, spawn.z), new Vector3(player.x, 0, player.z)), 0f, 15000f);
 		Assert.InRange(spawn.y, 1000f, 25000f);
-		// The spawn taken is no longer offered.
-		Assert.Equal(999, AIFlightManager.Instance.AIWaypointPositions.Count);
+		// The spawn taken is no longer offered in this level; the waypoints themselves stay.
+		Assert.Equal(999, AIFlightManager.Instance.RemainingAIPlaneSpawnLocations.Count);
+		Assert.Equal(1000, AIFlightManager.Instance.AIWaypointPositions.Count);
 
 		Play.Do("wait 1");
 		Assert.NotEqual(spawn, ai.CachedPlanePosition);
