@@ -1,10 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// The AI twin of PlanePartCollisionHandler, on an AI plane's root part: forwards part
-/// collisions to AIFlightManager's FlightHandlerList[PlaneID], breaks parts hit hard enough and
-/// plays explosions from AIFlightManager's pool.
-/// </summary>
+/// <summary>The AI twin of PlanePartCollisionHandler, on an AI plane's root part.</summary>
 public class AIPlanePartCollisionHandler : MonoBehaviour {
 
 	public int PlaneID;

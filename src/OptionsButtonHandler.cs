@@ -1,9 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// An options screen button. A tap asks OptionsButtonManager to flip its setting; the manager
-/// calls ToggleState to show the result. Taps behave as MenuButtonHandler's: on press, one per
-/// second, with a click or deny sound and haptic feedback.
+/// An options screen button: a tap asks OptionsButtonManager to flip its setting, which calls
+/// ToggleState back. Taps behave as MenuButtonHandler's.
 /// </summary>
 public class OptionsButtonHandler : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -33,12 +32,6 @@ public class SoundManager : MonoBehaviour
 		WheelBrushing,
 		PullUpWarn
 	}
-
-	/// <summary>
-	/// Clips in SoundList order; a missing entry leaves that source without a clip.
-	/// </summary>
-	public List<AudioClip> SoundClips = new List<AudioClip>();
-	public List<AudioClip> ChatterClips = new List<AudioClip>();
 
 	AudioSource[] Sources;
 	bool[] IsFading;
@@ -100,7 +93,6 @@ public class SoundManager : MonoBehaviour
 
 		IsFading[(int)Sound] = false;
 		Source.Stop();
-		Source.clip = ((int)Sound < SoundClips.Count) ? SoundClips[(int)Sound] : null;
 		Source.volume = Volume;
 		Source.pitch = Pitch;
 		Source.loop = Loop;
@@ -128,16 +120,8 @@ public class SoundManager : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// Plays one random radio chatter clip.
-	/// </summary>
 	public void PlayChatter()
 	{
-		if (ChatterClips.Count > 0)
-		{
-			ChatterSource.clip = ChatterClips[UnityEngine.Random.Range(0, ChatterClips.Count)];
-		}
-
 		ChatterSource.Play();
 	}
 

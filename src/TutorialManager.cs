@@ -11,11 +11,6 @@ public class TutorialManager : MonoBehaviour
 	public bool AnalyticsSpecialCameraRecord;
 	public bool AnalyticsSpecialTimeProgressionRecord;
 
-	/// <summary>
-	/// Paused while the player still has to choose a control mode.
-	/// </summary>
-	public bool TutorialsPaused { get; private set; }
-
 	void Awake()
 	{
 		Instance = this;
@@ -23,13 +18,12 @@ public class TutorialManager : MonoBehaviour
 
 	public void ResetTutorials()
 	{
-		TutorialsPaused = false;
 		AnalyticsSpecialCameraRecord = false;
 		AnalyticsSpecialTimeProgressionRecord = false;
 	}
 
+	// Called while a control mode is chosen; nothing shows a tutorial, so there is nothing to pause.
 	public void SetTutorialsPaused(bool Paused)
 	{
-		TutorialsPaused = Paused;
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for NGUI's UIBasicSprite: the sprite's flip.
 public abstract class UIBasicSprite : UIWidget
 {
-	public enum Flip { Nothing, Horizontally, Vertically, Both }
+	public enum Flip { Nothing, Vertically }
 
 	public Flip flip = Flip.Nothing;
 }

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UIRect: the base of the widgets, holding their four side anchors.
+// Stand-in for NGUI's UIRect: the base of the widgets, holding their side anchors.
 using UnityEngine;
 
 public abstract class UIRect : MonoBehaviour
@@ -11,7 +11,6 @@ public abstract class UIRect : MonoBehaviour
 		public int absolute;
 	}
 
-	public AnchorPoint leftAnchor = new AnchorPoint();
 	public AnchorPoint rightAnchor = new AnchorPoint();
 	public AnchorPoint bottomAnchor = new AnchorPoint();
 	public AnchorPoint topAnchor = new AnchorPoint();

@@ -267,7 +267,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum KeyCode { None = 0, Escape = 27, K = 107 }
+	public enum KeyCode { Escape = 27, K = 107 }
 
 	public static class Input
 	{

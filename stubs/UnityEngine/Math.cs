@@ -184,7 +184,6 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random rng = new System.Random();
-		internal static void Seed(int s) { rng = new System.Random(s); }
 		/// <summary>Int form: max excluded (unless max &lt;= min).</summary>
 		public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
 		/// <summary>Float form: max included.</summary>

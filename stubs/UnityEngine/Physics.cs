@@ -5,11 +5,11 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-	public enum RigidbodyConstraints { None = 0, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
-	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
+	public enum RigidbodyConstraints { None = 0, FreezeRotation = 112, FreezeAll = 126 }
+	public enum RigidbodyInterpolation { None, Interpolate }
+	public enum CollisionDetectionMode { Discrete, ContinuousDynamic }
 	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-	public enum ConfigurableJointMotion { Locked, Limited, Free }
+	public enum ConfigurableJointMotion { Locked }
 
 	public class PhysicMaterial : Object
 	{
@@ -117,7 +117,7 @@ namespace UnityEngine
 
 	public struct RaycastHit
 	{
-		public Vector3 point, normal;
+		public Vector3 point;
 		public float distance;
 		public Collider collider;
 		public Transform transform => collider != null ? collider.transform : null;
@@ -125,15 +125,15 @@ namespace UnityEngine
 
 	public struct ContactPoint
 	{
-		public Vector3 point, normal;
-		public Collider thisCollider, otherCollider;
+		public Vector3 point;
+		public Collider thisCollider;
 	}
 
 	public class Collision
 	{
 		public Collider collider;
 		public Rigidbody rigidbody;
-		public Vector3 impulse, relativeVelocity;
+		public Vector3 impulse;
 		public ContactPoint[] contacts;
 		public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
 		public Transform transform => gameObject.transform;
@@ -159,7 +159,6 @@ namespace UnityEngine
 				if (!Passes(c, layerMask, queryTriggerInteraction)) continue;
 				Bounds b = c.bounds;
 				float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-				int axis = 0;
 				bool miss = false;
 				for (int i = 0; i < 3 && !miss; i++)
 				{
@@ -167,16 +166,14 @@ namespace UnityEngine
 					if (Math.Abs(di) < 1e-9f) { if (o < lo || o > hi) miss = true; continue; }
 					float t1 = (lo - o) / di, t2 = (hi - o) / di;
 					if (t1 > t2) (t1, t2) = (t2, t1);
-					if (t1 > tmin) { tmin = t1; axis = i; }
+					if (t1 > tmin) tmin = t1;
 					if (t2 < tmax) tmax = t2;
 					if (tmin > tmax) miss = true;
 				}
 				if (miss || tmin < 0 || tmin > best) continue;
 				best = tmin;
 				hit = true;
-				Vector3 n = Vector3.zero;
-				n[axis] = d[axis] > 0 ? -1 : 1;
-				hitInfo = new RaycastHit { point = origin + d * tmin, normal = n, distance = tmin, collider = c };
+				hitInfo = new RaycastHit { point = origin + d * tmin, distance = tmin, collider = c };
 			}
 			return hit;
 		}
@@ -203,7 +200,7 @@ namespace UnityEngine
 			public bool Equals(Key k) => ReferenceEquals(body, k.body) && ReferenceEquals(a, k.a) && ReferenceEquals(b, k.b);
 			public override int GetHashCode() => HashCode.Combine(body?.id, a.id, b.id);
 		}
-		class Contact { public ContactPoint point; public Vector3 impulse, relVel; }
+		class Contact { public ContactPoint point; public Vector3 impulse; }
 
 		static Dictionary<Key, Contact> contacts = new Dictionary<Key, Contact>();
 		static Dictionary<Key, bool> triggers = new Dictionary<Key, bool>();
@@ -372,19 +369,18 @@ namespace UnityEngine
 			Vector3 point = B.ClosestPoint(A.center + push);
 			return new Contact
 			{
-				point = new ContactPoint { point = point, normal = n, thisCollider = c, otherCollider = o },
-				impulse = n * (body.mass * closing),
-				relVel = rel
+				point = new ContactPoint { point = point, thisCollider = c },
+				impulse = n * (body.mass * closing)
 			};
 		}
 
 		static void SendCollision(Key k, Contact ct, string msg)
 		{
 			Rigidbody ob = k.b.attachedRigidbody;
-			Collision mine = new Collision { collider = k.b, rigidbody = ob, impulse = ct.impulse, relativeVelocity = ct.relVel, contacts = new[] { ct.point } };
+			Collision mine = new Collision { collider = k.b, rigidbody = ob, impulse = ct.impulse, contacts = new[] { ct.point } };
 			SendTo(k.body.gameObject, msg, mine);
-			ContactPoint op = new ContactPoint { point = ct.point.point, normal = -ct.point.normal, thisCollider = k.b, otherCollider = k.a };
-			Collision theirs = new Collision { collider = k.a, rigidbody = k.body, impulse = -ct.impulse, relativeVelocity = -ct.relVel, contacts = new[] { op } };
+			ContactPoint op = new ContactPoint { point = ct.point.point, thisCollider = k.b };
+			Collision theirs = new Collision { collider = k.a, rigidbody = k.body, impulse = -ct.impulse, contacts = new[] { op } };
 			SendTo(ob != null ? ob.gameObject : k.b.gameObject, msg, theirs);
 		}
 

@@ -10,10 +10,9 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		public Texture GetTexture(string name) => textures.TryGetValue(name, out Texture t) ? t : null;
 		public void SetTexture(string name, Texture value) { textures[name] = value; }
-		public void SetColor(string name, Color value) { colors[name] = value; }
+		public void SetColor(string name, Color value) { }
 	}
 
 	public class Mesh : Object
@@ -76,7 +75,6 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
 		public float volume = 1f, pitch = 1f;
 		public bool loop, mute;
 		public bool isPlaying { get; private set; }

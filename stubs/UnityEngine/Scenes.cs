@@ -13,7 +13,7 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine
 {
-	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+	public enum ThreadPriority { Low = 0, Normal = 2 }
 
 	/// <summary>Completes after a number of frames, its progress rising until then.</summary>
 	public class AsyncOperation : YieldInstruction

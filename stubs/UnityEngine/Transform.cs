@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
-
 	public class Transform : Component, IEnumerable
 	{
 		/// <summary>Bumped on every pose or hierarchy change; colliders cache their bounds against it.</summary>
@@ -53,7 +51,6 @@ namespace UnityEngine
 		public Transform parent { get => parentT; set => SetParent(value, true); }
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
-		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (p == parentT) return;
