@@ -16,7 +16,7 @@ public class MessagePopupHandler : MonoBehaviour
 	public UILabel ButtonLabel;
 
 	private bool IsShowingPersistent;
-	private List<(string Title, string Message, string ButtonTitle, bool IsPersistent)> QueuedMessages = new List<(string, string, string, bool)>();
+	private List<QueuedPopupMessages> QueuedMessages = new List<QueuedPopupMessages>();
 
 	void Awake()
 	{
@@ -27,7 +27,7 @@ public class MessagePopupHandler : MonoBehaviour
 	{
 		if (MessageContainer.activeSelf && (isPersistent || IsShowingPersistent))
 		{
-			QueuedMessages.Add((title, message, buttonTitle, isPersistent));
+			QueuedMessages.Add(new QueuedPopupMessages(title, message, buttonTitle, isPersistent));
 			return;
 		}
 
@@ -47,7 +47,7 @@ public class MessagePopupHandler : MonoBehaviour
 		IsShowingPersistent = false;
 		if (QueuedMessages.Count > 0)
 		{
-			var Next = QueuedMessages[0];
+			QueuedPopupMessages Next = QueuedMessages[0];
 			QueuedMessages.RemoveAt(0);
 			SetValues(Next.Title, Next.Message, Next.ButtonTitle, Next.IsPersistent);
 		}

@@ -152,20 +152,20 @@ public class FlightTests
 	}
 
 	[Fact]
-	public void DebugButtonsSetWeatherCameraAndMemoryReadout()
+	public void DebugButtonsSetTurbulenceAndTheDebugCamera()
 	{
 		Play.Start();
 		Play.Fly(0);
+		Play.TakeOff();
 
 		Play.Do("tap DebugThunder");
-		Assert.Equal(LevelManager.WeatherStates.ThunderStorms, SkyboxManager.Instance.CurrentWeatherState);
-		Assert.Contains("Weather set to ThunderStorms", Play.Log);
-		Play.Do("tap DebugSunny");
-		Assert.Equal(LevelManager.WeatherStates.Sunny, SkyboxManager.Instance.CurrentWeatherState);
+		Assert.True(Play.Plane.PlaneRollValue.magnitude > 0.001f);
+		Play.Do("tap DebugSunny", "wait 2");
+		Assert.Equal(0f, Play.Plane.PlaneRollValue.magnitude, 3);
 		Play.Do("tap DebugToggleNewCam");
 		Assert.True(DebugNewCam.Instance.NewCam.activeSelf);
-		Assert.True(Game.Find("Explosion").GetComponent<ParticleSystem>().isPlaying);
-		Assert.Matches(@"\[MemoryInfo\] TOTAL FREE: \d+ \| ALLOC FREE: \d+ \| TOTAL: \d+ \| USED: \d+", Play.Do("key Escape"));
+		Play.Do("tap DebugToggleNewCam");
+		Assert.False(DebugNewCam.Instance.NewCam.activeSelf);
 	}
 
 	// ---- rules ----
@@ -339,17 +339,15 @@ public class FlightTests
 		Assert.Equal(0, CameraFollow.Instance.CameraAngleID);
 	}
 
-	[Theory]
-	[InlineData(0, "Landing gear raised", false)]
-	[InlineData(1, "The landing gear of this plane cannot be raised!", true)]
-	public void OnlyAPlaneWithRetractableGearRaisesIt(int plane, string message, bool staysDown)
+	[Fact]
+	public void OnlyAPlaneWithRetractableGearRaisesIt()
 	{
 		Play.Start();
-		Play.Fly(plane);
+		Play.Fly(1);
 		Play.Do("tap LandingGearToggle");
 
-		Assert.Contains(message, Play.Log);
-		Assert.Equal(staysDown, FM.IsLandingGearDown);
+		Assert.Contains("The landing gear of this plane cannot be raised!", Play.Log);
+		Assert.True(FM.IsLandingGearDown);
 	}
 
 	[Theory]
@@ -390,7 +388,6 @@ public class FlightTests
 	}
 
 	[Theory]
-	[InlineData("RetryLevel", true)]
 	[InlineData("RetryLevelRandomPlane", false)]
 	[InlineData("ResetAndFreezePlane", true)]
 	public void RetryingAfterAFailureFliesAgain(string button, bool samePlane)

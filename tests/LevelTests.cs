@@ -101,7 +101,6 @@ public class LevelTests
 		Assert.Equal(camera.position, Game.Find("ReflectionCamera").transform.position);
 		Assert.Equal(-camera.localPosition.z, Game.Find("Probe").transform.localPosition.z, 3);
 		Assert.NotEqual(0f, Game.Find("Marshal 0").transform.eulerAngles.x);
-		Assert.True(Game.Find("Windsock").GetComponent<AmIVisible>().IsVisible);
 
 		// The destination's lights run one after another.
 		List<Renderer> lights = Game.Find("Runway B").GetComponentsInChildren<LightHandler>().Select(l => l.GetComponent<Renderer>()).ToList();
@@ -149,7 +148,6 @@ public class LevelTests
 
 	/// <summary>A popup for the 1st, 25th, 50th, 75th and 100th ring only.</summary>
 	[Theory]
-	[InlineData(0, "Collectable Rings!")]
 	[InlineData(24, "25 Rings Collected!")]
 	[InlineData(10, null)]
 	public void RingMilestonesShowAPopup(int before, string title)

@@ -187,9 +187,6 @@ namespace UnityEngine
 			{
 				null => Time.frameCount > c.waitFrame,
 				WaitForSeconds _ => Time.time >= c.waitUntil - 1e-4f,
-				Coroutine child => child.done,
-				AsyncOperation op => op.isDone,
-				WWW w => w.isDone,
 				WaitForFixedUpdate _ => false,
 				WaitForEndOfFrame _ => false,
 				_ => Time.frameCount > c.waitFrame
@@ -230,7 +227,6 @@ namespace UnityEngine
 			object w = c.routine.Current;
 			c.waitFrame = Time.frameCount;
 			if (w is WaitForSeconds s) c.waitUntil = Time.time + s.seconds;
-			if (w is IEnumerator e) w = StartCoroutine(c.owner, e);
 			c.wait = w;
 		}
 

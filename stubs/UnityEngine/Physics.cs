@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Force, Acceleration, VelocityChange }
 	public enum RigidbodyConstraints { None = 0, FreezeRotation = 112, FreezeAll = 126 }
 	public enum RigidbodyInterpolation { None, Interpolate }
 	public enum CollisionDetectionMode { Discrete, ContinuousDynamic }
@@ -42,7 +42,6 @@ namespace UnityEngine
 			{
 				case ForceMode.Force: force += f; break;
 				case ForceMode.Acceleration: accel += f; break;
-				case ForceMode.Impulse: velocity += f / mass; break;
 				case ForceMode.VelocityChange: velocity += f; break;
 			}
 		}
@@ -120,7 +119,6 @@ namespace UnityEngine
 		public Vector3 point;
 		public float distance;
 		public Collider collider;
-		public Transform transform => collider != null ? collider.transform : null;
 	}
 
 	public struct ContactPoint
@@ -136,7 +134,6 @@ namespace UnityEngine
 		public Vector3 impulse;
 		public ContactPoint[] contacts;
 		public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
-		public Transform transform => gameObject.transform;
 	}
 
 	public static class Physics

@@ -115,7 +115,7 @@ namespace UnityEngine
 		}
 
 		public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
-		public static string bundleIdentifier => "com.example.AirplaneFirefighterSimulator";
+		public static string bundleIdentifier => "com.example.flightgame";
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
 		public static int targetFrameRate { get; set; } = -1;
 	}

@@ -1,10 +1,9 @@
 // Stand-in for the engine's Transform: hierarchy and local/world pose.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		/// <summary>Bumped on every pose or hierarchy change; colliders cache their bounds against it.</summary>
 		internal static int version;
@@ -49,7 +48,6 @@ namespace UnityEngine
 		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
 		public Transform parent { get => parentT; set => SetParent(value, true); }
-		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
@@ -81,20 +79,6 @@ namespace UnityEngine
 			if (parentT != null) parentT.children.Remove(this);
 			parentT = null;
 			version++;
-		}
-
-		/// <summary>A child by name, or by a path "a/b" of names.</summary>
-		public Transform Find(string n)
-		{
-			Transform t = this;
-			foreach (string part in n.Split('/'))
-			{
-				Transform next = null;
-				foreach (Transform c in t.children) if (c.name == part) { next = c; break; }
-				if (next == null) return null;
-				t = next;
-			}
-			return t;
 		}
 	}
 }
