@@ -314,6 +314,7 @@ public static partial class Scenes
 		Button(rewardPopup, Action.CloseRewardsNotify);
 		downloadProgress = Popup("DownloadProgress");
 		invalidSave = Popup("InvalidSaveScreen");
+		Button(invalidSave, Action.ClearSaveData);
 	}
 
 	/// <summary>The managers and their references to the screens, popups and world.</summary>
@@ -325,7 +326,11 @@ public static partial class Scenes
 		gm.PrimaryRenderPlane = primaryRenderPlane;
 		gm.InvalidSaveScreen = invalidSave;
 		Manager<SaveDataManager>();
-		Manager<SoundManager>();
+		SoundManager sound = Manager<SoundManager>();
+		foreach (SoundManager.SoundList n in Enum.GetValues(typeof(SoundManager.SoundList)))
+			sound.SoundClips.Add(new AudioClip { name = n.ToString() });
+		for (int i = 1; i <= 3; i++)
+			sound.ChatterClips.Add(new AudioClip { name = "Chatter" + i });
 		Manager<TutorialManager>();
 		screens.MainMap = mainMap;
 		screens.IngameOnlyObjects.AddRange(ingameOnly);
@@ -386,7 +391,9 @@ public static partial class Scenes
 		chunkManager.TotalXChunks = chunkManager.TotalYChunks = Chunks;
 
 		Manager<MinimapManager>().MinimapRoot = minimapRoot;
-		Manager<SkyboxManager>();
+		SkyboxManager sky = Manager<SkyboxManager>();
+		foreach (LevelManager.TimeOfDay t in Enum.GetValues(typeof(LevelManager.TimeOfDay)))
+			sky.SkyboxMaterials.Add(new Material { name = "Sky" + t });
 		JeepDropManager jeep = Manager<JeepDropManager>();
 		jeep.JeepPrefab = jeepPrefab;
 		jeep.JeepSpawnPoint = jeepSpawn;

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A control surface: turns around its local RotationAxis by the player's roll input times
+/// A control surface: turns around its local RotationAxis by its plane's roll input times
 /// RollAngle plus pitch input times PitchAngle (degrees), until the part breaks off.
 /// </summary>
 public class FlapController : MonoBehaviour
@@ -10,9 +10,19 @@ public class FlapController : MonoBehaviour
 	public float RollAngle = 0f;
 	public float PitchAngle = 0f;
 
+	// The plane it belongs to: the player's or an AI plane.
+	private FlightHandler PlayerHandler;
+	private AIFlightHandler AIHandler;
+
 	private Quaternion DefaultLocalRot;
 	private bool HasDefaultLocalRot;
 	private bool IsBroken;
+
+	void Awake()
+	{
+		PlayerHandler = GetComponentInParent<FlightHandler>();
+		AIHandler = GetComponentInParent<AIFlightHandler>();
+	}
 
 	/// <summary>
 	/// The rest pose is taken on the first call, when PartData has just set the part's default.
@@ -31,15 +41,16 @@ public class FlapController : MonoBehaviour
 
 	void Update()
 	{
-		if (IsBroken || LevelManager.Instance.ActiveLevelState != LevelManager.PlayerLevelStates.Ingame || PlaneManager.Instance.CurrentPlane < 0)
+		if (IsBroken || LevelManager.Instance.ActiveLevelState != LevelManager.PlayerLevelStates.Ingame)
 		{
 			return;
 		}
 
 		CaptureDefaultLocalRot();
 
-		FlightHandler Handler = FlightManager.Instance.FlightHandlerList[PlaneManager.Instance.CurrentPlane];
-		float Angle = Handler.PlayerRollInput * RollAngle + Handler.PlayerPitchInput * PitchAngle;
+		float Roll = (PlayerHandler != null) ? PlayerHandler.PlayerRollInput : AIHandler.AIRollInput;
+		float Pitch = (PlayerHandler != null) ? PlayerHandler.PlayerPitchInput : AIHandler.AIPitchInput;
+		float Angle = Roll * RollAngle + Pitch * PitchAngle;
 
 		transform.localRotation = DefaultLocalRot * Quaternion.Euler(RotationAxis * Angle);
 	}

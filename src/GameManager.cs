@@ -50,10 +50,27 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The menu scene's start: restores the saved settings through the option buttons, readies the
-	/// planes and the map, then opens the intro with the menu music.
+	/// The menu scene's start: restores the saved settings and the map, readies the planes and their
+	/// selection, then opens the intro with the menu music, and the invalid save screen over it when
+	/// the save couldn't be read.
 	/// </summary>
 	void Start()
+	{
+		RestoreSaveData();
+
+		PlaneManager.Instance.Init();
+		PlaneManager.Instance.OnEnterPlaneSelection();
+
+		MenuScreenManager.Instance.OpenScreen(MenuScreenManager.ScreenNames.Intro, true);
+		SoundManager.Instance.PlaySound(SoundManager.SoundList.MenuMusic, 1f, 1f, true);
+		InvalidSaveScreen.SetActive(SaveDataManager.Instance.IsSaveInvalid);
+	}
+
+	/// <summary>
+	/// Applies the save data through the option buttons and the map, at start and again after the
+	/// save data is cleared (then the defaults).
+	/// </summary>
+	public void RestoreSaveData()
 	{
 		SaveDataManager.PlayerSettingsData Settings = SaveDataManager.Instance.PlayerSettings;
 		OptionsButtonManager Options = OptionsButtonManager.Instance;
@@ -79,7 +96,7 @@ public class GameManager : MonoBehaviour
 				break;
 		}
 
-		// No saved mode leaves it None, so the first flight asks for one.
+		// No saved mode leaves it None, with neither button on, so the first flight asks for one.
 		if (Settings.ControlMode == ControlModes.Buttons)
 		{
 			Options.SetButton(OptionsButtonManager.ButtonAction.SetButtonControls, true, ScriptAction: true);
@@ -88,12 +105,23 @@ public class GameManager : MonoBehaviour
 		{
 			Options.SetButton(OptionsButtonManager.ButtonAction.SetTiltControls, true, ScriptAction: true);
 		}
+		else
+		{
+			SetControlMethod(ControlModes.None);
 
-		PlaneManager.Instance.Init();
+			foreach (OptionsButtonHandler Handler in Options.FindOptionButtonGroup(OptionsButtonManager.ButtonAction.SetButtonControls).OptionButtonHandlers)
+			{
+				Handler.ToggleState(false);
+			}
+		}
+
 		MapChunkManager.Instance.Init();
 
-		MenuScreenManager.Instance.OpenScreen(MenuScreenManager.ScreenNames.Intro, true);
-		SoundManager.Instance.PlaySound(SoundManager.SoundList.MenuMusic, 1f, 1f, true);
+		// Set once the Options screen has opened; opening it updates the button too.
+		if (SetHDMapButtonState.Instance != null)
+		{
+			SetHDMapButtonState.Instance.UpdateState();
+		}
 	}
 
 	void Update()

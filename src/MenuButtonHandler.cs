@@ -193,6 +193,7 @@ public class MenuButtonHandler : MonoBehaviour
 				LevelManager.Instance.QuitLevel();
 				LevelManager.Instance.SetLevelState(LevelManager.PlayerLevelStates.Menu);
 				MenuScreenManager.Instance.OpenScreen(MenuScreenManager.ScreenNames.Intro, true);
+				PlaneManager.Instance.OnEnterPlaneSelection();
 			break;
 
 			// Options
@@ -201,6 +202,7 @@ public class MenuButtonHandler : MonoBehaviour
 				// The invalid-save screen is hidden before the save data is deleted.
 				GameManager.Instance.HideInvalidSaveScreen(); 
 				SaveDataManager.Instance.DeleteSaveData();
+				GameManager.Instance.RestoreSaveData();
 				break;			
 
 			// Counts as a handled tap, so it plays the click sound but does nothing.

@@ -71,6 +71,7 @@ public class QuestionPopupManager : MonoBehaviour
 				RingPopupHandler.Instance.ShowRingPopup(false);
 				LevelManager.Instance.QuitLevel();
                 MenuScreenManager.Instance.OpenScreen(MenuScreenManager.ScreenNames.Intro, true);
+				PlaneManager.Instance.OnEnterPlaneSelection();
 				break;
 
 			case QuestionTypes.ReplayTutorialPT1:

@@ -44,6 +44,11 @@ public class SaveDataManager : MonoBehaviour
 	public PlayerAnalyticsData PlayerAnalytics = new PlayerAnalyticsData();
 	public PlayerSettingsData PlayerSettings = new PlayerSettingsData();
 
+	/// <summary>
+	/// A slot couldn't be read and kept its defaults; GameManager opens the invalid save screen.
+	/// </summary>
+	public bool IsSaveInvalid { get; private set; }
+
 	void Awake()
 	{
 		Instance = this;
@@ -58,7 +63,14 @@ public class SaveDataManager : MonoBehaviour
 
 		if (Json.Length > 0)
 		{
-			JsonUtility.FromJsonOverwrite(Json, Data);
+			try
+			{
+				JsonUtility.FromJsonOverwrite(Json, Data);
+			}
+			catch (Exception)
+			{
+				IsSaveInvalid = true;
+			}
 		}
 	}
 

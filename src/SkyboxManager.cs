@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// Weather and time of day. The next flight's hour is chosen with SetWantedTime and applied
-/// with SetTimeAsWanted; ReSetTime works out the time of day from the current hour.
+/// with SetTimeAsWanted; ReSetTime works out the time of day from the current hour and sets
+/// its sky.
 /// </summary>
 public class SkyboxManager : MonoBehaviour
 {
@@ -10,6 +12,11 @@ public class SkyboxManager : MonoBehaviour
 
 	public LevelManager.WeatherStates CurrentWeatherState = LevelManager.WeatherStates.Sunny;
 	public LevelManager.TimeOfDay CurrentTimeOfDay = LevelManager.TimeOfDay.Midday;
+
+	/// <summary>
+	/// Sky materials in LevelManager.TimeOfDay order, one per value.
+	/// </summary>
+	public List<Material> SkyboxMaterials = new List<Material>();
 
 	private float WantedTime = 12f;
 	private float CurrentTime = 12f;
@@ -59,5 +66,7 @@ public class SkyboxManager : MonoBehaviour
 		{
 			CurrentTimeOfDay = LevelManager.TimeOfDay.Night;
 		}
+
+		RenderSettings.skybox = SkyboxMaterials[(int)CurrentTimeOfDay];
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -32,6 +33,12 @@ public class SoundManager : MonoBehaviour
 		WheelBrushing,
 		PullUpWarn
 	}
+
+	/// <summary>
+	/// Clips in SoundList order, one per entry.
+	/// </summary>
+	public List<AudioClip> SoundClips = new List<AudioClip>();
+	public List<AudioClip> ChatterClips = new List<AudioClip>();
 
 	AudioSource[] Sources;
 	bool[] IsFading;
@@ -93,6 +100,7 @@ public class SoundManager : MonoBehaviour
 
 		IsFading[(int)Sound] = false;
 		Source.Stop();
+		Source.clip = SoundClips[(int)Sound];
 		Source.volume = Volume;
 		Source.pitch = Pitch;
 		Source.loop = Loop;
@@ -120,8 +128,12 @@ public class SoundManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Plays one random radio chatter clip.
+	/// </summary>
 	public void PlayChatter()
 	{
+		ChatterSource.clip = ChatterClips[UnityEngine.Random.Range(0, ChatterClips.Count)];
 		ChatterSource.Play();
 	}
 

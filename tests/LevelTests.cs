@@ -37,6 +37,7 @@ public class LevelTests
 		Assert.Equal(100, LM.CollectableRings.Count);
 		Assert.NotNull(Game.Find("AI Plane 0"));
 		Assert.False(Play.Sound(SoundManager.SoundList.MenuMusic).isPlaying);
+		Assert.Equal("Sky" + SkyboxManager.Instance.CurrentTimeOfDay, RenderSettings.skybox.name);
 
 		screen = Play.Do("tap SetButtonControls");
 		Assert.StartsWith("Screens: Ingame\n", screen);
@@ -73,9 +74,12 @@ public class LevelTests
 		Assert.Equal(999, AIFlightManager.Instance.RemainingAIPlaneSpawnLocations.Count);
 		Assert.Equal(1000, AIFlightManager.Instance.AIWaypointPositions.Count);
 
-		Play.Do("wait 1");
+		Play.Do("press Joystick", "drag Joystick 0 -60", "wait 1");
 		Assert.NotEqual(spawn, ai.CachedPlanePosition);
 		Assert.NotEqual(default(Vector3), ai.WantedDestination);
+		// Its elevators follow its own stick, not the player's.
+		Assert.NotEqual(ai.AIPitchInput, Play.Plane.PlayerPitchInput);
+		Assert.True(Quaternion.Euler(ai.AIPitchInput * 20f, 0, 0) == ai.SelfPlanePartHandler.PlaneParts.TailWingFlapLeft.Part.localRotation);
 
 		ai.SelfRigidbody.transform.position = new Vector3(2500, 1, 1500);
 		Play.Do("wait 1");

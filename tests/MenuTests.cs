@@ -24,13 +24,15 @@ public class MenuTests : IDisposable
 		Assert.Contains("[Analytics] init", Play.Printed);
 		Assert.Contains("[Ads] init", Play.Printed);
 		Assert.True(Play.Sound(Sound.MenuMusic).isPlaying);
+		Assert.Equal("MenuMusic", Play.Sound(Sound.MenuMusic).clip.name);
+		Assert.True(PlaneManager.Instance.Planes[0].PlaneSelectModel.activeSelf);
 	}
 
 	[Fact]
 	public void OptionsAreSavedAndRestoredAtTheNextStart()
 	{
 		Play.Start(prefs);
-		Play.Do("tap Options", "tap SetQualityLow", "tap ToggleSound");
+		Play.Do("tap Options", "tap SetQualityLow", "tap ToggleSound", "tap SetTiltControls");
 
 		string screen = Play.Start(prefs);
 		screen = Play.Do("tap Options");
@@ -41,6 +43,15 @@ public class MenuTests : IDisposable
 		Assert.Equal(GameManager.QualityLevels.Low, SaveDataManager.Instance.PlayerSettings.QualityLevel);
 		Assert.Equal(50000f, CameraFollow.Instance.SelfCamera.farClipPlane);
 		Assert.True(Play.Sound(Sound.MenuMusic).mute);
+
+		// Clearing the save applies the defaults.
+		screen = Play.Do("tap ClearSaveData");
+		Assert.Contains("ToggleSound(on)", screen);
+		Assert.Contains("SetQualityHigh(on)", screen);
+		Assert.Contains("SetTiltControls(off) SetButtonControls(off)", screen);
+		Assert.Equal(GameManager.ControlModes.None, GameManager.Instance.ActiveControlMode);
+		Assert.Equal(100000f, CameraFollow.Instance.SelfCamera.farClipPlane);
+		Assert.False(Play.Sound(Sound.MenuMusic).mute);
 	}
 
 	[Fact]
@@ -61,6 +72,14 @@ public class MenuTests : IDisposable
 		Assert.Equal(0, SaveDataManager.Instance.PlayerAnalytics.TotalPlays);
 		Assert.Equal("", PlayerPrefs.GetString("SavedData_Analytics", ""));
 		Assert.DoesNotContain("SavedData_Analytics", File.ReadAllText(prefs));
+
+		// A slot that can't be read keeps its defaults and opens the invalid save screen.
+		PlayerPrefs.SetString("SavedData_Settings", "{not json");
+		PlayerPrefs.Save();
+		Play.Start(prefs);
+		Assert.True(GameManager.Instance.InvalidSaveScreen.activeSelf);
+		Play.Do("tap ClearSaveData");
+		Assert.False(GameManager.Instance.InvalidSaveScreen.activeSelf);
 	}
 
 	[Fact]
@@ -84,7 +103,7 @@ public class MenuTests : IDisposable
 	[Fact]
 	public void PickedPlaneIsShownAndFlown()
 	{
-		string screen = Play.Start();
+		string screen = Play.Start(prefs);
 		Assert.Contains("PlaneSelectIcon(Clone)#2", screen);
 		Assert.Contains("[PlaneTitle] twin", screen);
 
@@ -95,6 +114,13 @@ public class MenuTests : IDisposable
 		screen = Play.Do("tap RightPlaneSelectButton", "wait 1");
 		Assert.Contains("View: Twin at", screen);
 		Assert.Equal(1, SaveDataManager.Instance.PlayerAnalytics.LastUsedPlaneID);
+
+		// The selection opens on the last used plane, after the flight and at the next start.
+		Play.Do("key Escape", "tap QuitLevelToMenu", "tap QuestionPopupYes");
+		Assert.True(PlaneManager.Instance.Planes[1].PlaneSelectModel.activeSelf);
+		Play.Start(prefs);
+		Assert.True(PlaneManager.Instance.Planes[1].PlaneSelectModel.activeSelf);
+		Assert.Contains("View: Twin at", Play.Do("tap RightPlaneSelectButton", "wait 1"));
 	}
 
 	[Fact]

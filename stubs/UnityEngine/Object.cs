@@ -179,6 +179,13 @@ namespace UnityEngine
 		public string tag { get => go.tag; set => go.tag = value; }
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
+		/// <summary>On this object or the nearest parent, active objects only.</summary>
+		public T GetComponentInParent<T>()
+		{
+			for (Transform t = transform; t != null; t = t.parent)
+				if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent<T>() is T c) return c;
+			return default;
+		}
 
 		internal virtual void DestroyNow()
 		{

@@ -15,6 +15,11 @@ namespace UnityEngine
 		public void SetColor(string name, Color value) { }
 	}
 
+	public static class RenderSettings
+	{
+		public static Material skybox;
+	}
+
 	public class Mesh : Object
 	{
 		public Bounds bounds = new Bounds(Vector3.zero, Vector3.one);
@@ -75,6 +80,7 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
+		public AudioClip clip;
 		public float volume = 1f, pitch = 1f;
 		public bool loop, mute;
 		public bool isPlaying { get; private set; }
