@@ -4,7 +4,7 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-	const int Chunks = 8, ChunkSize = 1050;
+	const int Chunks = 18, ChunkSize = 1050;
 	const float MapScale = 10f;
 	const string HDMapUrl = "http://data.example/assetbundles/com.example.AirplaneFirefighterSimulator/mountainmap.hd";
 
@@ -133,7 +133,7 @@ public static partial class Scenes
 
 		// The level: spawn (runway A), destination (runway B), a starting ring, the bonus star, waypoints, a jeep drop
 		levelData = Add<LevelDataHandler>(Go("LevelData", mainMap));
-		levelData.TotalLevelTime = 300;
+		levelData.TotalLevelTime = 1500; // time to fly on to the map's edge, even on one engine
 		levelData.IsLevelTimed = true;
 		GameObject ring = Trigger("StartingRing", mainMap, "Collectable", 0, 40, 900, 60);
 		CollectableHandler rh = Add<CollectableHandler>(ring);

@@ -12,7 +12,7 @@ public class CollectableHandler : MonoBehaviour
 	}
 
 	public CollectableType Type;
-	/// <summary>Index of the ring in LevelManager.CollectableRings and of its minimap marker.</summary>
-	public int RingID;
+	/// <summary>Index of the ring in LevelManager.CollectableRings and of its minimap marker; -1 (no marker) for any other ring.</summary>
+	public int RingID = -1;
 	public bool IsStartingRing;
 }

@@ -46,11 +46,9 @@ public class MenuButtonHandler : MonoBehaviour
 		// than a second after its press is also dropped unless IgnoreCooldown is set.
 		if(IgnoreCooldown == false) 
 		{	
-			// Time.timeSinceLevelLoad restarts at zero on a scene load, while SelfButtonLastClick
-			// keeps its old value, so after a reload a button can stay blocked until the new scene
-			// time catches up.
-			if((Time.timeSinceLevelLoad - SelfButtonLastClick) >= 1f) 
-				SelfButtonLastClick = Time.timeSinceLevelLoad;
+			// Real (unscaled) time, which runs on while the game is paused and across scene loads.
+			if((Time.unscaledTime - SelfButtonLastClick) >= 1f) 
+				SelfButtonLastClick = Time.unscaledTime;
 			else 
 				return;
 		}

@@ -23,8 +23,8 @@ public class OptionsButtonHandler : MonoBehaviour
 		if (IsDown == false)
 			return;
 
-		if ((Time.timeSinceLevelLoad - SelfButtonLastClick) >= 1f)
-			SelfButtonLastClick = Time.timeSinceLevelLoad;
+		if ((Time.unscaledTime - SelfButtonLastClick) >= 1f)
+			SelfButtonLastClick = Time.unscaledTime;
 		else
 			return;
 

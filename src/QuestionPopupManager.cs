@@ -78,11 +78,12 @@ public class QuestionPopupManager : MonoBehaviour
 				break;
 
 			case QuestionTypes.ReplayTutorialPT2:
-				// The plane ID is read before QuitLevel, so the same plane can be reselected once
-				// the level has ended.
+				// The plane ID is read before QuitLevel, so the level can start again with the same
+				// plane; PrepareMission resets the tutorials.
 				int PlaneID = PlaneManager.Instance.CurrentPlane;
 				LevelManager.Instance.QuitLevel();
 				PlaneManager.Instance.SelectPlane(PlaneID, false);
+				LevelManager.Instance.PrepareMission(PlaneID);
 				break;
 
 			case QuestionTypes.FinalRateGame:

@@ -60,7 +60,7 @@ public class FlightTests
 		Assert.StartsWith("Screens: Pass", screen);
 		Assert.Contains("[PlaneName] Trainer", screen);
 		Assert.Contains("- Landed the Trainer safely", screen);
-		Assert.Matches(@"\[PilotRating\] 9\d%", screen);
+		Assert.Matches(@"\[PilotRating\] (9\d|100)%", screen);
 		Assert.True(PlayerPrefs.GetInt("PilotRating_0", -1) >= 90);
 		Assert.Equal(1, SaveDataManager.Instance.PlayerAnalytics.TotalCompleted);
 		Assert.Contains("event: Level Completed", Play.Printed);
@@ -117,7 +117,7 @@ public class FlightTests
 		Assert.Contains("Critial engine failure!", Play.Log);
 		Assert.True(Play.Sound(Sound.FireAlarm).isPlaying);
 		Assert.True(Play.Plane.EngineMalfunctionFire[FM.MalfunctionEngineID].isPlaying);
-		Assert.Contains("[TimeLeft] Engine failure! 4:", screen);
+		Assert.Contains("[TimeLeft] Engine failure! 24:", screen);
 
 		TimerManager.Instance.TimeRemaining = 1f;
 		screen = Play.Do("wait 2");
@@ -144,10 +144,11 @@ public class FlightTests
 
 		Assert.Contains("[PlaneStrength] X1\n", Play.Do("key Escape"));
 		Assert.Contains("[PlaneStrength] X1.5", Play.Do("tap RaisePlaneStrengthMultiplier"));
-		Assert.Contains("[PlaneStrength] X1\n", Play.Do("tap LowerPlaneStrengthMultiplier"));
-		// Paused time stands still, so a button takes its next tap after a resume.
-		Assert.Contains("[PlaneStrength] X0.5", Play.Do("tap ResumeGame", "key Escape", "tap LowerPlaneStrengthMultiplier"));
-		Assert.Contains("[PlaneStrength] X0.5", Play.Do("tap ResumeGame", "key Escape", "tap LowerPlaneStrengthMultiplier"));
+		// Paused, a button still takes a tap a second.
+		Assert.Contains("[PlaneStrength] X2", Play.Do("tap RaisePlaneStrengthMultiplier"));
+		Assert.Contains("[PlaneStrength] X1\n", Play.Do("tap LowerPlaneStrengthMultiplier", "tap LowerPlaneStrengthMultiplier"));
+		Assert.Contains("[PlaneStrength] X0.5", Play.Do("tap LowerPlaneStrengthMultiplier"));
+		Assert.Contains("[PlaneStrength] X0.5", Play.Do("tap LowerPlaneStrengthMultiplier"));
 		Assert.Equal(0.5f, FM.BreakForceMultiplier);
 	}
 
@@ -404,7 +405,7 @@ public class FlightTests
 		string screen = Play.Do("tap " + button, "wait 1");
 		Assert.StartsWith("Screens: Ingame, ControlSelection", screen);
 		Assert.Equal(samePlane, PlaneManager.Instance.CurrentPlane == 0);
-		Assert.Matches(@"\[TimeLeft\] Time left: (5:00|4:5\d)", screen);
+		Assert.Matches(@"\[TimeLeft\] Time left: (25:00|24:5\d)", screen);
 	}
 
 	[Fact]
@@ -422,15 +423,17 @@ public class FlightTests
 	}
 
 	[Fact]
-	public void ReplayingTheTutorialAsksTwiceThenLeavesTheFlight()
+	public void ReplayingTheTutorialAsksTwiceThenStartsTheLevelAgain()
 	{
 		Play.Start();
 		Play.Fly(1);
 
 		Assert.Contains("[QuestionTitle] Replay Tutorial?", Play.Do("tap GameHelp"));
-		Assert.Contains("[QuestionTitle] Confirm Replay Tutorial?", Play.Do("tap QuestionPopupYes"));
-		Play.Do("tap QuestionPopupYes");
-		Assert.Equal(LevelManager.PlayerLevelStates.Menu, LevelManager.Instance.ActiveLevelState);
+		Assert.Contains("[QuestionTitle] Confirm Replay Tutorial?", Play.Do("tap QuestionPopupYes", "wait 1"));
+		Assert.StartsWith("Screens: Loading", Play.Do("tap QuestionPopupYes"));
 		Assert.True(PlaneManager.Instance.Planes[1].PlaneSelectModel.activeSelf);
+		Assert.StartsWith("Screens: Ingame", Play.Do("wait 1"));
+		Assert.Equal(LevelManager.PlayerLevelStates.Ingame, LevelManager.Instance.ActiveLevelState);
+		Assert.Equal(1, PlaneManager.Instance.CurrentPlane);
 	}
 }

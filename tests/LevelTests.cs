@@ -29,7 +29,7 @@ public class LevelTests
 		string screen = Play.Do("wait 1");
 		Assert.StartsWith("Screens: Ingame, ControlSelection", screen);
 		Assert.Equal(LevelManager.PlayerLevelStates.Ingame, LM.ActiveLevelState);
-		Assert.Matches(@"\[TimeLeft\] Time left: (5:00|4:5\d)", screen);
+		Assert.Matches(@"\[TimeLeft\] Time left: (25:00|24:5\d)", screen);
 		Assert.Contains("on the ground, engine off", screen);
 		Assert.Contains("4200 to the landing zone", screen);
 		Assert.True(Game.Find("Runway B").activeInHierarchy);

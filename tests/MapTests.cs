@@ -37,6 +37,14 @@ public class MapTests
 		Assert.Equal("DefaultOffScreen", zone.GetComponent<UISprite>().spriteName);
 		Play.Do("tap MinimapZoomOut", "tap MinimapZoomOut");
 		Assert.Equal(8f, MinimapManager.Instance.ZoomLevel);
+
+		// The starting ring has no marker: ring 0's (moved into view) stays.
+		MinimapManager.Instance.SetMarkerLocation(MinimapManager.MarkerType.Collectable, 0, new Vector3(0, 40, 1000));
+		Play.Place(0, 40, 880);
+		Play.Plane.SelfRigidbody.velocity = new Vector3(0, 0, 60);
+		Play.Do("wait 1");
+		Assert.Equal(1, SaveDataManager.Instance.PlayerAnalytics.TotalRingsCollected);
+		Assert.NotNull(Game.Find("Marker Collectable 0"));
 	}
 
 	[Fact]
@@ -66,18 +74,18 @@ public class MapTests
 	{
 		Play.Start();
 		Play.Fly(0);
-		Play.Do("wait 2");
+		Play.Do("wait 7");
 
-		// The plane sits between chunks 3 and 4 on both axes (centres at +-5250).
-		Assert.Equal(State.HighQuality, Chunk(3, 4).ChunkState);
-		Assert.Equal(State.HighQuality, Chunk(4, 4).ChunkState);
+		// The plane sits between chunks 8 and 9 on both axes (centres at +-5250).
+		Assert.Equal(State.HighQuality, Chunk(8, 9).ChunkState);
+		Assert.Equal(State.HighQuality, Chunk(9, 9).ChunkState);
 		Assert.Equal(State.LowQuality, Chunk(0, 0).ChunkState);
 
 		Play.Place(36750, Play.Height, 36750);
-		Play.Do("wait 3");
-		Assert.Equal(State.HighQuality, Chunk(0, 0).ChunkState);
-		Assert.Equal(State.LowQuality, Chunk(3, 4).ChunkState);
-		Assert.Same(Chunk(3, 4).CachedLowQualityChunkObject, Chunk(3, 4).ChunkObject);
+		Play.Do("wait 7");
+		Assert.Equal(State.HighQuality, Chunk(5, 5).ChunkState);
+		Assert.Equal(State.LowQuality, Chunk(8, 9).ChunkState);
+		Assert.Same(Chunk(8, 9).CachedLowQualityChunkObject, Chunk(8, 9).ChunkObject);
 	}
 
 	// ---- rules ----
@@ -88,10 +96,10 @@ public class MapTests
 		Play.Start();
 		Play.Do("tap Options", "tap DownloadHDMap", "tap QuestionPopupYes", "wait 5", "tap Back");
 		Play.Fly(0);
-		Play.Do("wait 2");
+		Play.Do("wait 7");
 
-		Assert.Equal(State.HighDefinition, Chunk(4, 4).ChunkState);
-		Assert.StartsWith("HD X4 Y4", Chunk(4, 4).ChunkObject.name);
+		Assert.Equal(State.HighDefinition, Chunk(9, 9).ChunkState);
+		Assert.StartsWith("HD X9 Y9", Chunk(9, 9).ChunkObject.name);
 		Assert.Equal(State.LowQuality, Chunk(0, 0).ChunkState);
 	}
 

@@ -248,7 +248,8 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		internal static float scaledTime, fixedTime, unscaledTime, levelStart;
+		internal static float scaledTime, fixedTime, levelStart;
+		public static float unscaledTime { get; internal set; }
 		internal static bool inFixed;
 		public static float timeScale { get; set; } = 1f;
 		public static float deltaTime => inFixed ? fixedDeltaTime : unscaledDeltaTime * timeScale;
