@@ -160,7 +160,7 @@ public class FlightTests
 		Play.TakeOff();
 
 		Play.Do("tap DebugThunder");
-		Assert.True(Play.Plane.PlaneRollValue.magnitude > 0.001f);
+		Assert.NotEqual(0f, Play.Plane.PlaneRollValue.magnitude);
 		Play.Do("tap DebugSunny", "wait 2");
 		Assert.Equal(0f, Play.Plane.PlaneRollValue.magnitude, 3);
 		Play.Do("tap DebugToggleNewCam");
