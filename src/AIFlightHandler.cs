@@ -555,7 +555,7 @@ public class AIFlightHandler : MonoBehaviour
                                                 (-(DegreeRollAmountTest / RollDegreesTest) + Aerobatics));
         else
             WithForce += Quaternion.identity * (Vector3.up * YawTorque * Aerobatics);
-        WithForce = FM.IsValidRoll(transform.localRotation.eulerAngles.x, Right ? 2 : Left ? 1 : 1) ? WithForce + PlaneRollValue : WithForce;
+        WithForce = FM.IsValidRoll(transform.localRotation.eulerAngles.z, Right ? 2 : Left ? 1 : 1) ? WithForce + PlaneRollValue : WithForce;
         TempSelfRigidbody.angularVelocity = Vector3.Lerp(TempSelfRigidbody.angularVelocity, WithForce, 20f * Time.deltaTime);
         // Thrust direction follows the nose only while the plane is intact.
         if (!PlaneIsDestroyed) ForceDirection = TempSelfRigidbody.transform.forward;

@@ -48,7 +48,7 @@ public class AIFlightManager : MonoBehaviour {
 			// Instances are appended, so index i matches AIWaypointPositions[i] only when the
 			// scene list starts empty; CopyAIWaypointsFromScene relies on that pairing.
 			AIWaypointsInScene.Add((GameObject)GameObject.Instantiate(AIWaypointEditorObject, AIWaypointPositions[i], Quaternion.identity));
-			AIWaypointsInScene[i].transform.parent = AIWaypointContainer.transform;
+			AIWaypointsInScene[AIWaypointsInScene.Count - 1].transform.parent = AIWaypointContainer.transform;
 		}
 	}
 
@@ -71,6 +71,7 @@ public class AIFlightManager : MonoBehaviour {
 	public void RemoveAIWaypointsFromScene() {
 		//Loop through each
 		for(int i = 0; i < AIWaypointsInScene.Count; i++) {
+			DestroyImmediate(AIWaypointsInScene[i]);
 			DestroyImmediate(AIWaypointContainer);
 			AIWaypointContainer = null;
 		}
@@ -84,10 +85,10 @@ public class AIFlightManager : MonoBehaviour {
 	} [ContextMenu("Generate Random AI waypoints")]
 	public void GenerateRandomAIWaypointPositions() {
 		AIWaypointPositions.Clear();
-		// A rejected point decrements i, so the loop runs until 1000 points are accepted. Points
-		// span ±70000 on X and Z at height 25000. A point needs nothing on the layers within 10
-		// units and a hit within 100000 straight down.
-		for(int i = 0; i < 1000; i++) {
+		// A rejected point decrements i, so the loop runs until 1000 points are accepted or
+		// 100000 points were tried. Points span ±70000 on X and Z at height 25000. A point needs
+		// nothing on the layers within 10 units and a hit within 100000 straight down.
+		for(int i = 0, Tries = 0; i < 1000 && Tries < 100000; i++, Tries++) {
 			bool inValidPoint = false;
 			Vector3 checkPosition = new Vector3(Random.Range(-70000,70000),25000,Random.Range(-70000,70000));
 			//First check for no valid sphere

@@ -8,8 +8,8 @@ public class CharacterRotateTowardPlayer : MonoBehaviour {
 
         Vector3 PlanePos = FlightManager.Instance.FlightHandlerList[PlaneManager.Instance.CurrentPlane].CachedPlanePosition;
         Vector3 Direction = (transform.position - PlanePos).normalized;
-        // Only the X euler angle is replaced; Y and Z keep their current values.
+        // Only the X euler angle is replaced, by the pitch of Direction; Y and Z keep their current values.
         Vector3 Angles = transform.eulerAngles;
-		transform.eulerAngles = new Vector3(Direction.x, Angles.y, Angles.z);
+		transform.eulerAngles = new Vector3(Quaternion.LookRotation(Direction).eulerAngles.x, Angles.y, Angles.z);
 	}
 }

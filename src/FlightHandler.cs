@@ -631,8 +631,8 @@ public class FlightHandler : MonoBehaviour
             if (FM.GetPublicAltitude() <= 2000)
             {
                 LosingAltitudeWarnTime += Time.deltaTime;
-                // The drop timer is never reset in this method, so after the first full second any
-                // later qualifying drop alerts immediately.
+                // The drop timer restarts whenever the plane stops dropping, so it takes a full
+                // second of continuous descent to alert.
                 if (LosingAltitudeWarnTime >= 1 && !IsLosingAltitudeAlertActive)
                 {
                     SoundManager.Instance.PlaySound(SoundManager.SoundList.Alarm1, 1, 1, false);
@@ -643,6 +643,7 @@ public class FlightHandler : MonoBehaviour
         }
         else
         {
+            LosingAltitudeWarnTime = 0;
             if (IsLosingAltitudeAlertActive)
             {
                 SoundManager.Instance.StopSound(SoundManager.SoundList.Alarm1);
@@ -1046,7 +1047,7 @@ public class FlightHandler : MonoBehaviour
                 }
                 else // Slow down
                 {
-                    EnginePercent = CalculateEnginePercent(FM.IsOnGround ? FM.GetActivePlaneConfig().AccelSpeedUpMidLowGrounded : FM.GetActivePlaneConfig().AccelSpeedUpMidLow, !FM.IsOnGround);
+                    EnginePercent = CalculateEnginePercent(FM.IsOnGround ? FM.GetActivePlaneConfig().AccelSlowDownMidLowGrounded : FM.GetActivePlaneConfig().AccelSlowDownMidLow, !FM.IsOnGround);
                 }
             }
             else
@@ -1097,7 +1098,7 @@ public class FlightHandler : MonoBehaviour
                     }
                     else
                     {
-                        EngineTarget = (PlaneSpeed / FM.GetActivePlaneConfig().MaxSpeed) >= 0.1f ? 1 : 0;
+                        EngineTarget = (-PlaneSpeed / FM.GetActivePlaneConfig().MaxSpeed) >= 0.1f ? 1 : 0;
                     }
                 }
             }

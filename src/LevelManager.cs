@@ -279,10 +279,8 @@ public class LevelManager : MonoBehaviour {
 
 		for (int i = 0; i < CollectableRingPositions.Count; i++)
         {
-			// DebugRingsInScene is indexed from 0 while it keeps growing. If it was not empty
-			// beforehand, index i points at an older ring.
 			DebugRingsInScene.Add((GameObject)(Instantiate (CollectableRing, CollectableRingPositions [i], Quaternion.identity)));
-			DebugRingsInScene [i].transform.parent = RingContainer.transform;
+			DebugRingsInScene [DebugRingsInScene.Count - 1].transform.parent = RingContainer.transform;
 		}
 	}
 
@@ -312,6 +310,7 @@ public class LevelManager : MonoBehaviour {
     public void RemoveRingsFromScene()
     {
 		for (int i = 0; i < DebugRingsInScene.Count; i++) {
+			DestroyImmediate (DebugRingsInScene [i]);
 			DestroyImmediate (RingContainer);
 			RingContainer = null;
 		}

@@ -10,8 +10,7 @@ public class Lever_2DNGUI : MonoBehaviour {
     public Vector2 PercentMovement = Vector2.zero;
 
     /// <summary>
-    /// The first enabled lever claims Instance. Disabling any lever clears it, even one that was
-    /// not the Instance.
+    /// The first enabled lever claims Instance; disabling that lever clears it.
     /// </summary>
     void OnEnable() {
         if (!Instance) {
@@ -23,7 +22,7 @@ public class Lever_2DNGUI : MonoBehaviour {
     }
 
     void OnDisable() {
-        Instance = null;
+        if (Instance == this) Instance = null;
     }
 
     public void SetControlLock(bool State) {

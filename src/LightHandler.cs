@@ -41,9 +41,7 @@ public class LightHandler : MonoBehaviour {
         FlashCounter = 0.0f;
 
         if (SelfRenderer != null) {
-            // The renderer is enabled when State is false, so the light's visibility is the
-            // inverse of State.
-            SelfRenderer.enabled = !State;
+            SelfRenderer.enabled = State;
         }
     }
 }

@@ -18,7 +18,7 @@ public class LoadingPlaneWobble : MonoBehaviour
 	{
 		// Each frame eases toward a new random offset of up to WobbleAmount around the starting
 		// pose. Rotation eases ten times faster than position, giving jitter with a slow drift.
-		transform.localEulerAngles = Vector3.Lerp(transform.localEulerAngles, InitialRotation + new Vector3(Random.Range(-WobbleAmount, WobbleAmount), Random.Range(-WobbleAmount, WobbleAmount), Random.Range(-WobbleAmount, WobbleAmount)), Time.deltaTime * (50.0f * Speed));
+		transform.localRotation = Quaternion.Lerp(transform.localRotation, Quaternion.Euler(InitialRotation + new Vector3(Random.Range(-WobbleAmount, WobbleAmount), Random.Range(-WobbleAmount, WobbleAmount), Random.Range(-WobbleAmount, WobbleAmount))), Time.deltaTime * (50.0f * Speed));
 		transform.localPosition = Vector3.Lerp(transform.localPosition, InitialPosition + new Vector3(Random.Range(-WobbleAmount, WobbleAmount), Random.Range(-WobbleAmount, WobbleAmount), Random.Range(-WobbleAmount, WobbleAmount)), Time.deltaTime * (5.0f * Speed));
 	}
 }

@@ -159,7 +159,7 @@ public class MapChunkManager : MonoBehaviour
 
                 float MapChunkXPos = ((UseReversedX ? (TotalXChunks * ChunkSize - ChunkSize * (TotalXChunks - (x + 1))) : (ChunkSize * (TotalXChunks - (x + 1)))) - (ChunkSize * (TotalXChunks / 2.0f) - ChunkSize / 2.0f)) * MapContainer.transform.localScale.x;
                 float MapChunkYPos = ChunkObj.transform.position.y * MapContainer.transform.localScale.y;
-                float MapChunkZPos = ((UseReversedZ ? (TotalXChunks * ChunkSize - ChunkSize * (TotalYChunks - (y + 1))) : ChunkSize * (TotalYChunks - (y + 1))) - (ChunkSize * (TotalYChunks / 2.0f) - ChunkSize / 2.0f)) * MapContainer.transform.localScale.z;
+                float MapChunkZPos = ((UseReversedZ ? (TotalYChunks * ChunkSize - ChunkSize * (TotalYChunks - (y + 1))) : ChunkSize * (TotalYChunks - (y + 1))) - (ChunkSize * (TotalYChunks / 2.0f) - ChunkSize / 2.0f)) * MapContainer.transform.localScale.z;
                 ChunkObj.transform.position = new Vector3(MapChunkXPos, MapChunkYPos, MapChunkZPos);
 
                 MapChunk.X[x].Y[y].ChunkObject = ChunkObj;
@@ -203,6 +203,8 @@ public class MapChunkManager : MonoBehaviour
         if (IsHDMapDownloading == true)
             yield break;
 
+        IsHDMapDownloading = true;
+
         while (!Caching.ready)
         {
             yield return null;
@@ -210,7 +212,6 @@ public class MapChunkManager : MonoBehaviour
 
         DownloadProgressManager.Instance.SetDownloadProgressState(true);
         DownloadProgressManager.Instance.SetPrependString("HD map downloading");
-        IsHDMapDownloading = true;
 
         WWW www = WWW.LoadFromCacheOrDownload("http://data.example/assetbundles/com.example.AirplaneFirefighterSimulator/mountainmap.hd", 0);
 
@@ -251,7 +252,10 @@ public class MapChunkManager : MonoBehaviour
 
         Object ResourceChunk = Resources.Load(HighQualityLoadPrepend + " X" + CurX + " Y" + CurY) as GameObject;
 
-        MapChunk.X[CurX].Y[CurY].ChunkObject.layer = LayerMask.NameToLayer("MinimapGround");
+        if (MapChunk.X[CurX].Y[CurY].ChunkObject == MapChunk.X[CurX].Y[CurY].CachedLowQualityChunkObject)
+            MapChunk.X[CurX].Y[CurY].ChunkObject.layer = LayerMask.NameToLayer("MinimapGround");
+        else
+            Destroy(MapChunk.X[CurX].Y[CurY].ChunkObject);
         GameObject ChunkObj = Instantiate(ResourceChunk) as GameObject;
         MapChunkHandler CurMapChunkHandler = ChunkObj.AddComponent<MapChunkHandler>();
         CurMapChunkHandler.MapChunkX = CurX;
@@ -264,7 +268,7 @@ public class MapChunkManager : MonoBehaviour
 
         float MapChunkXPos = ((UseReversedX ? (TotalXChunks * ChunkSize - ChunkSize * (TotalXChunks - (CurX + 1))) : (ChunkSize * (TotalXChunks - (CurX + 1)))) - (ChunkSize * (TotalXChunks / 2.0f) - ChunkSize / 2.0f)) * MapContainer.transform.localScale.x;
         float MapChunkYPos = MapChunk.X[CurX].Y[CurY].CachedLowQualityChunkObject.transform.position.y;
-        float MapChunkZPos = ((UseReversedZ ? (TotalXChunks * ChunkSize - ChunkSize * (TotalYChunks - (CurY + 1))) : (ChunkSize * (TotalYChunks - (CurY + 1)))) - (ChunkSize * (TotalYChunks / 2.0f) - ChunkSize / 2.0f)) * MapContainer.transform.localScale.z;
+        float MapChunkZPos = ((UseReversedZ ? (TotalYChunks * ChunkSize - ChunkSize * (TotalYChunks - (CurY + 1))) : (ChunkSize * (TotalYChunks - (CurY + 1)))) - (ChunkSize * (TotalYChunks / 2.0f) - ChunkSize / 2.0f)) * MapContainer.transform.localScale.z;
         ChunkObj.transform.position = new Vector3(MapChunkXPos, MapChunkYPos, MapChunkZPos);
 
         MapChunk.X[CurX].Y[CurY].ChunkObject = ChunkObj;
@@ -382,7 +386,7 @@ public class MapChunkManager : MonoBehaviour
 
         float MapChunkXPos = ((UseReversedX ? (TotalXChunks * ChunkSize - ChunkSize * (TotalXChunks - (CurX + 1))) : (ChunkSize * (TotalXChunks - (CurX + 1)))) - (ChunkSize * (TotalXChunks / 2.0f) - ChunkSize / 2.0f)) * MapContainer.transform.localScale.x;
         float MapChunkYPos = MapChunk.X[CurX].Y[CurY].CachedLowQualityChunkObject.transform.position.y;
-        float MapChunkZPos = ((UseReversedZ ? (TotalXChunks * ChunkSize - ChunkSize * (TotalYChunks - (CurY + 1))) : (ChunkSize * (TotalYChunks - (CurY + 1)))) - (ChunkSize * (TotalYChunks / 2.0f) - ChunkSize / 2.0f)) * MapContainer.transform.localScale.z;
+        float MapChunkZPos = ((UseReversedZ ? (TotalYChunks * ChunkSize - ChunkSize * (TotalYChunks - (CurY + 1))) : (ChunkSize * (TotalYChunks - (CurY + 1)))) - (ChunkSize * (TotalYChunks / 2.0f) - ChunkSize / 2.0f)) * MapContainer.transform.localScale.z;
         NewChunkObj.transform.position = new Vector3(MapChunkXPos, MapChunkYPos, MapChunkZPos);
 
         MapChunk.X[CurX].Y[CurY].ChunkObject = NewChunkObj;

@@ -232,8 +232,8 @@ public class MenuButtonHandler : MonoBehaviour
 				string body = string.Empty;
 				
 				// Each part of the mailto link is escaped on its own so commas, spaces and
-				// ampersands do not break the query.
-				Application.OpenURL("mailto:" + WWW.EscapeURL(email) + "?subject=" + WWW.EscapeURL(subject) + "&body=" + WWW.EscapeURL(body));
+				// ampersands do not break the query; mail clients read spaces as %20, not +.
+				Application.OpenURL("mailto:" + WWW.EscapeURL(email) + "?subject=" + WWW.EscapeURL(subject).Replace("+", "%20") + "&body=" + WWW.EscapeURL(body).Replace("+", "%20"));
 				GoogleAnalytics.Instance.LogEvent("Manual Tap Events", "Feedback email button", string.Empty, 0);
 			break;	
 

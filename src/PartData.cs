@@ -175,8 +175,8 @@ public class PartData
 	{
 		CurrentScriptedExplosionAmount = Value;
 
-		// The direction is read from the part's current world axes but added to a local position.
-		Part.localPosition = DefaultLocalPos + (DirToTransformDirection (PartMovementAxis) * Value);
+		// The world axis is turned into the parent's space, where the local position lives.
+		Part.localPosition = DefaultLocalPos + (Part.localRotation * Part.InverseTransformDirection (DirToTransformDirection (PartMovementAxis)) * Value);
 	}
 	#endregion
 
@@ -248,9 +248,9 @@ public class PartData
 
 		if (IsRootPart) {
 			// Check for collision cooldown
-			if (PlanePartHandler.ActiveCollisionHandler != null) {
+			if (IsPlayer && PlanePartHandler.ActiveCollisionHandler != null) {
 				PlanePartHandler.ActiveCollisionHandler.ResetCollisionHandler ();
-			} else if (PlanePartHandler.ActiveAICollisionHandler != null) {
+			} else if (!IsPlayer && PlanePartHandler.ActiveAICollisionHandler != null) {
 				PlanePartHandler.ActiveAICollisionHandler.ResetCollisionHandler ();
 			}
 		}

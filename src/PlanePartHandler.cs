@@ -508,13 +508,16 @@ public class PlanePartHandler : MonoBehaviour
 		for (int i = 0; i < PlaneParts.EngineTurbine.Count; i++)
 		{
 			// The same array is mutated for each turbine, so any part that needs its index must
-			// read it during the call. After the loop, OtherMisc parts receive the last turbine's
-			// index, or -1 if there are no turbines.
+			// read it during the call. After the loop it is -1 again for the OtherMisc parts.
 			if (Func == "InitializePart")
 			{
 				Param[Param.Length - 1] = i;
 			}
 			parts.EngineTurbine[i].InvokePart(Func, Param);
+		}
+		if (Func == "InitializePart")
+		{
+			Param[Param.Length - 1] = -1;
 		}
 
 		foreach (PartData OtherPart in parts.OtherMisc)

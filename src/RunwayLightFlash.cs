@@ -33,8 +33,7 @@ public class RunwayLightFlash : MonoBehaviour
 
 		StepCounter = 0f;
 
-		// LightHandler.SetLight(true) turns the light off (its State is inverted).
-		Lights[CurLight].SetLight(true);
+		Lights[CurLight].SetLight(false);
 		CurLight = (CurLight + ((RunwayMode == RunwayModes.Reverse) ? Lights.Count - 1 : 1)) % Lights.Count;
 		Lights[CurLight].SetFlashing(FlashInterval);
 	}
@@ -56,7 +55,7 @@ public class RunwayLightFlash : MonoBehaviour
 
 		foreach (LightHandler CurLightHandler in Lights)
 		{
-			CurLightHandler.SetLight(true);
+			CurLightHandler.SetLight(false);
 		}
 
 		CurLight = (Mode == RunwayModes.Reverse) ? 0 : Mathf.Max(Lights.Count - 1, 0);

@@ -205,7 +205,7 @@ public class FlightTests
 	[Theory]
 	[InlineData(90, nameof(PlaneConfig.AccelSlowDownMaxGrounded))]
 	[InlineData(60, nameof(PlaneConfig.AccelSlowDownMidHighGrounded))]
-	[InlineData(30, nameof(PlaneConfig.AccelSpeedUpMidLowGrounded))]
+	[InlineData(30, nameof(PlaneConfig.AccelSlowDownMidLowGrounded))]
 	[InlineData(0, nameof(PlaneConfig.AccelSlowDownMinGrounded))]
 	public void EngineEasesAtItsThrottleBandsRate(int throttle, string rateField)
 	{
@@ -338,6 +338,23 @@ public class FlightTests
 		Assert.Equal(Play.Plane.ExtraCameraAngles[1].position, camera.position);
 		Play.Do("tap NextCamera", "tap NextCamera");
 		Assert.Equal(0, CameraFollow.Instance.CameraAngleID);
+	}
+
+	[Fact]
+	public void AMiscPartDoesNotShowExhaust()
+	{
+		Play.Start();
+		PartStorage parts = FM.FlightHandlerList[1].SelfPlanePartHandler.PlaneParts;
+		GameObject beacon = new GameObject("Beacon");
+		beacon.transform.parent = parts.BodyMiddle.Part;
+		ParticleSystem.EmissionModule glow = beacon.AddComponent<ParticleSystem>().emission;
+		glow.enabled = false;
+		parts.OtherMisc.Add(new PartData { Part = beacon.transform });
+		Play.Fly(1);
+		Play.Do("tap EngineToggle", "drag ThrottleLever 0 60", "wait 1");
+
+		Assert.True(parts.EngineTurbine[1].SelfParticleSystem.emission.enabled);
+		Assert.False(glow.enabled);
 	}
 
 	[Fact]

@@ -95,8 +95,13 @@ public class LevelTests
 		Game.Boot(null);
 		Transform wobble = Game.Find("Plane Model").transform;
 		Vector3 rest = wobble.localPosition;
-		EngineHost.Step();
-		EngineHost.Step();
+		wobble.GetComponent<LoadingPlaneWobble>().Speed = 0.5f;
+		for (int i = 0; i < 10; i++)
+		{
+			EngineHost.Step();
+			// A small wobble around the start, also where an angle dips below zero.
+			Assert.True(Quaternion.Dot(Quaternion.identity, wobble.localRotation) > 0.999f);
+		}
 		Assert.NotEqual(rest, wobble.localPosition);
 
 		Game.StartUp();
@@ -104,7 +109,13 @@ public class LevelTests
 		Transform camera = CameraFollow.Instance.transform;
 		Assert.Equal(camera.position, Game.Find("ReflectionCamera").transform.position);
 		Assert.Equal(-camera.localPosition.z, Game.Find("Probe").transform.localPosition.z, 3);
-		Assert.NotEqual(0f, Game.Find("Marshal 0").transform.eulerAngles.x);
+		Transform marshal = Game.Find("Marshal 0").transform;
+		Assert.NotEqual(0f, marshal.eulerAngles.x);
+		// The plane 100 up and 100 behind: the marshal leans 45 degrees.
+		Play.Place(marshal.position.x, marshal.position.y + 100, marshal.position.z - 100);
+		EngineHost.Step();
+		EngineHost.Step();
+		Assert.Equal(45f, marshal.eulerAngles.x, 0.5f);
 
 		// The destination's lights run one after another.
 		List<Renderer> lights = Game.Find("Runway B").GetComponentsInChildren<LightHandler>().Select(l => l.GetComponent<Renderer>()).ToList();
@@ -117,6 +128,8 @@ public class LevelTests
 					lit.Add(l);
 		}
 		Assert.True(lit.Count >= 4);
+		lights[0].GetComponent<LightHandler>().SetLight(true);
+		Assert.True(lights[0].enabled);
 	}
 
 	[Fact]
@@ -142,6 +155,10 @@ public class LevelTests
 		Assert.Equal(new Vector3(4, 5, 6), ai.AIWaypointPositions[7]);
 		EngineHost.ContextMenu(ai, "Remove AI waypoints from scene");
 		Assert.Empty(ai.AIWaypointsInScene);
+		// With no layer to find ground on, generating gives up instead of trying forever.
+		ai.AIWaypointCollisionLayers = 0;
+		Assert.True(System.Threading.Tasks.Task.Run(() => EngineHost.ContextMenu(ai, "Generate Random AI waypoints")).Wait(60000));
+		Assert.Empty(ai.AIWaypointPositions);
 
 		MapChunkDataStorageY chunk = MapChunkManager.Instance.MapChunk.X[2].Y[5];
 		Assert.Equal("PRELOAD X2 Y5(Clone)", chunk.ChunkObject.name);

@@ -86,6 +86,14 @@ public class MapTests
 		Assert.Equal(State.HighQuality, Chunk(5, 5).ChunkState);
 		Assert.Equal(State.LowQuality, Chunk(8, 9).ChunkState);
 		Assert.Same(Chunk(8, 9).CachedLowQualityChunkObject, Chunk(8, 9).ChunkObject);
+
+		// A map of 17 x 18 chunks with Z reversed: chunk Y4 lies at (4 + 1.5 - 18 / 2) chunks on Z.
+		MapChunkManager map = MapChunkManager.Instance;
+		map.TotalXChunks = 17;
+		map.UseReversedZ = true;
+		map.StartCoroutine(map.AsyncLoadMapChunk(3, 4));
+		Play.Do("wait 1");
+		Assert.Equal(-3.5f * map.ChunkSize * map.MapContainer.transform.localScale.z, Chunk(3, 4).ChunkObject.transform.position.z, 1f);
 	}
 
 	// ---- rules ----
