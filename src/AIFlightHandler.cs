@@ -244,11 +244,11 @@ public class AIFlightHandler : MonoBehaviour
                     new Vector3(OtherPlanePos.x, 0f, OtherPlanePos.z)) > 10000f)
             {
                 var Hit = new RaycastHit();
-                var CachedPlaneTransform = ActiveFlightHandler.SelfRigidbody.transform;
+                var OtherPlaneTransform = ActiveFlightHandler.SelfRigidbody.transform;
                 // The jump point lies 3000 to 6000 units ahead of the target plane and up to 4000
                 // units to either side, so the AI reappears in front of it rather than behind.
-                var TestPos = OtherPlanePos + CachedPlaneTransform.forward * UnityEngine.Random.Range(3000f, 6000f);
-                TestPos += CachedPlaneTransform.right * UnityEngine.Random.Range(-4000f, 4000f);
+                var TestPos = OtherPlanePos + OtherPlaneTransform.forward * UnityEngine.Random.Range(3000f, 6000f);
+                TestPos += OtherPlaneTransform.right * UnityEngine.Random.Range(-4000f, 4000f);
                 // The ray starts at height 100000 and is 100000 long, so ground is found only
                 // between y = 0 and y = 100000; if nothing is hit the plane does not move and the
                 // cooldowns are left as they were.
@@ -346,7 +346,7 @@ public class AIFlightHandler : MonoBehaviour
         var AngleVertical = FM.GetFixedDegrees(FM.GetFixedDegrees(AngleToDest.x) -
                                                FM.GetFixedDegrees(CachedPlaneRotation.eulerAngles.x));
         // This value is worked out but not used further in this method.
-        var AngleHorizontalPitch = FM.GetFixedDegrees(FM.GetFixedDegrees(AngleToDest.z) -
+        var AngleRoll = FM.GetFixedDegrees(FM.GetFixedDegrees(AngleToDest.z) -
                                                       FM.GetFixedDegrees(CachedPlaneRotation.eulerAngles.z));
         var AngleHorizontal = FM.GetFixedDegrees(FM.GetFixedDegrees(AngleToDest.y) -
                                                  FM.GetFixedDegrees(CachedPlaneRotation.eulerAngles.y));
@@ -416,25 +416,24 @@ public class AIFlightHandler : MonoBehaviour
     // Gets all rotations
     private void DoRotations()
     {
-        var WithForce = Vector3.zero;
+        var NextAngularVelocity = Vector3.zero;
         float YawTorque;
         float RollTorque;
         float PitchTorque;
         var RollForce = Vector3.zero;
-        var TempSelfRigidbody = SelfRigidbody;
         var Right = false;
         var Left = false;
         var Up = false;
         var Down = false;
 
-        var ModForce = Vector3.zero;
-        var TargetPitch = GetPitchDegrees();
+        var PitchAngularVelocity = Vector3.zero;
+        var PitchDegrees = GetPitchDegrees();
         var MaxPitch = FM.GetAIPlaneConfig(0).MaxPitchAngle;
-        var DegreeRollAmountTest = GetRollDegrees();
-        var RollDegreesTest = FM.GetAIPlaneConfig(0).MaxRoll;
+        var RollDegrees = GetRollDegrees();
+        var RollMaxRotation = FM.GetAIPlaneConfig(0).MaxRoll;
         // Roll past 90 degrees either way counts as flying banked over, which flips the sense of
         // pitch and yaw below.
-        var BankTurning = DegreeRollAmountTest < -90f || DegreeRollAmountTest > 90f ? true : false;
+        var IsUpsideDown = RollDegrees < -90f || RollDegrees > 90f ? true : false;
         var SpeedPercent = PlaneSpeed / FM.GetAIPlaneConfig(0).MaxSpeed;
         var Aerobatics = 0f;
 
@@ -472,64 +471,64 @@ public class AIFlightHandler : MonoBehaviour
 
         // The second argument is 2 for right and 1 otherwise, so no input and left give the same
         // roll reading.
-        var NowRoll = FM.GetRollPercent(TempSelfRigidbody.transform.localRotation.eulerAngles.z, Right ? 2 : Left ? 1 : 1);
+        var RollPercent = FM.GetRollPercent(SelfRigidbody.transform.localRotation.eulerAngles.z, Right ? 2 : Left ? 1 : 1);
         if (Right)
         {
             // While banked over, roll is only applied for inputs of at least 0.4.
-            if (!BankTurning || Math.Abs(AIInput.x) >= 0.4f)
+            if (!IsUpsideDown || Math.Abs(AIInput.x) >= 0.4f)
             {
-                RollForce = Quaternion.identity * ForceDirection * -RollDegreesTest * RollTorque;
-                if (BankTurning)
+                RollForce = Quaternion.identity * ForceDirection * -RollMaxRotation * RollTorque;
+                if (IsUpsideDown)
                     RollForce *= AIInput.x;
                 else
-                    RollForce *= NowRoll >= AIInput.x ? -(NowRoll - AIInput.x) : AIInput.x - NowRoll;
+                    RollForce *= RollPercent >= AIInput.x ? -(RollPercent - AIInput.x) : AIInput.x - RollPercent;
             }
         }
         else if (Left)
         {
-            if (!BankTurning || Math.Abs(AIInput.x) >= 0.4f)
+            if (!IsUpsideDown || Math.Abs(AIInput.x) >= 0.4f)
             {
-                RollForce = Quaternion.identity * ForceDirection * RollDegreesTest * RollTorque;
-                if (BankTurning)
+                RollForce = Quaternion.identity * ForceDirection * RollMaxRotation * RollTorque;
+                if (IsUpsideDown)
                     RollForce *= AIInput.x;
                 else
-                    RollForce *= NowRoll >= AIInput.x ? -(NowRoll - Mathf.Abs(AIInput.x)) : Mathf.Abs(AIInput.x) - NowRoll;
+                    RollForce *= RollPercent >= AIInput.x ? -(RollPercent - Mathf.Abs(AIInput.x)) : Mathf.Abs(AIInput.x) - RollPercent;
             }
         }
 
         // Reverse turning holds whenever the input points down while banked or up while level,
         // whatever the pitch sign.
-        var ReverseTurning = BankTurning ? (TargetPitch >= 0f && Down ? true : TargetPitch < 0f && Down ? true : false) : (TargetPitch >= 0f && Up ? true : TargetPitch < 0f && Up ? true : false);
+        var ReverseTurning = IsUpsideDown ? (PitchDegrees >= 0f && Down ? true : PitchDegrees < 0f && Down ? true : false) : (PitchDegrees >= 0f && Up ? true : PitchDegrees < 0f && Up ? true : false);
         
-        ModForce = Vector3.zero;
-        ModForce += Quaternion.identity * TempSelfRigidbody.transform.right * PitchTorque *
-                            (AIInput.y + (BankTurning ? -1 : 1) * Mathf.Abs(Aerobatics) / 3f);
-        ModForce *= ReverseTurning ? 1.2f : 1f;
-        ModForce *= SpeedPercent;
+        PitchAngularVelocity = Vector3.zero;
+        PitchAngularVelocity += Quaternion.identity * SelfRigidbody.transform.right * PitchTorque *
+                            (AIInput.y + (IsUpsideDown ? -1 : 1) * Mathf.Abs(Aerobatics) / 3f);
+        PitchAngularVelocity *= ReverseTurning ? 1.2f : 1f;
+        PitchAngularVelocity *= SpeedPercent;
 
         // Pitch force fades toward zero as the pitch nears MaxPitch, so the plane cannot pitch
         // past that limit in the current direction.
-        ModForce *= !ReverseTurning && TargetPitch < 0 ? (1f - Mathf.Clamp01(Mathf.Abs(TargetPitch) / MaxPitch)) : 1f;
-        ModForce *= ReverseTurning && TargetPitch > 0 ? (1f - Mathf.Clamp01(Mathf.Abs(TargetPitch) / MaxPitch)) : 1f;
+        PitchAngularVelocity *= !ReverseTurning && PitchDegrees < 0 ? (1f - Mathf.Clamp01(Mathf.Abs(PitchDegrees) / MaxPitch)) : 1f;
+        PitchAngularVelocity *= ReverseTurning && PitchDegrees > 0 ? (1f - Mathf.Clamp01(Mathf.Abs(PitchDegrees) / MaxPitch)) : 1f;
 
         // Below a third of max speed the nose is pushed down, fully at zero speed and not at all
         // at a third: at SpeedPercent 0.2 the factor is (1 - 0.6) / 2 = 0.2 of 1.25 times
         // PitchTorque.
         if (SpeedPercent <= 0.333f)
         {
-            if (BankTurning)
+            if (IsUpsideDown)
             {
-                if (TargetPitch < 60f)
+                if (PitchDegrees < 60f)
                 {
-                    ModForce -= Quaternion.identity * TempSelfRigidbody.transform.right *
+                    PitchAngularVelocity -= Quaternion.identity * SelfRigidbody.transform.right *
                                                 (PitchTorque * 1.25f) * (1f - (SpeedPercent * 3f)) / 2f;
                 }
             }
             else
             {
-                if (TargetPitch < 60f)
+                if (PitchDegrees < 60f)
                 {
-                    ModForce += Quaternion.identity * TempSelfRigidbody.transform.right *
+                    PitchAngularVelocity += Quaternion.identity * SelfRigidbody.transform.right *
                                                 (PitchTorque * 1.25f) * (1f - (SpeedPercent * 3f)) / 2f;
                 }
                 
@@ -540,25 +539,25 @@ public class AIFlightHandler : MonoBehaviour
 
 
      
-        WithForce += ModForce;
+        NextAngularVelocity += PitchAngularVelocity;
 
         // Weather strength adds random roll jitter that grows with speed.
-        var ModWindInt = (float)SkyboxManager.Instance.CurrentWeatherState * 0.2f * SpeedPercent;
+        var RandomMaxRollValue = (float)SkyboxManager.Instance.CurrentWeatherState * 0.2f * SpeedPercent;
 
         RollForce = Vector3.Lerp(RollForce,
-            RollForce + ForceDirection * (UnityEngine.Random.Range(-ModWindInt, ModWindInt) - Aerobatics),
+            RollForce + ForceDirection * (UnityEngine.Random.Range(-RandomMaxRollValue, RandomMaxRollValue) - Aerobatics),
             5f * Time.deltaTime);
         PlaneRollValue = Vector3.Lerp(PlaneRollValue, RollForce, 5f * Time.deltaTime);
         // When level, yaw follows the roll ratio, so banking turns the plane toward the bank.
-        if (!BankTurning)
-            WithForce += Quaternion.identity * (Vector3.up * YawTorque *
-                                                (-(DegreeRollAmountTest / RollDegreesTest) + Aerobatics));
+        if (!IsUpsideDown)
+            NextAngularVelocity += Quaternion.identity * (Vector3.up * YawTorque *
+                                                (-(RollDegrees / RollMaxRotation) + Aerobatics));
         else
-            WithForce += Quaternion.identity * (Vector3.up * YawTorque * Aerobatics);
-        WithForce = FM.IsValidRoll(transform.localRotation.eulerAngles.z, Right ? 2 : Left ? 1 : 1) ? WithForce + PlaneRollValue : WithForce;
-        TempSelfRigidbody.angularVelocity = Vector3.Lerp(TempSelfRigidbody.angularVelocity, WithForce, 20f * Time.deltaTime);
+            NextAngularVelocity += Quaternion.identity * (Vector3.up * YawTorque * Aerobatics);
+        NextAngularVelocity = FM.IsValidRoll(transform.localRotation.eulerAngles.z, Right ? 2 : Left ? 1 : 1) ? NextAngularVelocity + PlaneRollValue : NextAngularVelocity;
+        SelfRigidbody.angularVelocity = Vector3.Lerp(SelfRigidbody.angularVelocity, NextAngularVelocity, 20f * Time.deltaTime);
         // Thrust direction follows the nose only while the plane is intact.
-        if (!PlaneIsDestroyed) ForceDirection = TempSelfRigidbody.transform.forward;
+        if (!PlaneIsDestroyed) ForceDirection = SelfRigidbody.transform.forward;
     }
 
     private void UpdateEnginePercentage()
@@ -606,10 +605,10 @@ public class AIFlightHandler : MonoBehaviour
         EngineTarget = 1f;
         float Value;
 
-        var DegreeRollAmountTest = GetRollDegrees();
+        var RollDegrees = GetRollDegrees();
         var DegreePitchAmount = GetPitchDegrees();
         var MaxPitch = FM.GetAIPlaneConfig(0).MaxPitchAngle;
-        var BankTurning = DegreeRollAmountTest < -90f || DegreeRollAmountTest > 90f ? true : false;
+        var IsUpsideDown = RollDegrees < -90f || RollDegrees > 90f ? true : false;
         if (DegreePitchAmount < -20f)
         {
             Value = Mathf.Lerp(0f, -1.5f, Mathf.InverseLerp(20f, MaxPitch, Mathf.Abs(DegreePitchAmount)));
@@ -701,7 +700,7 @@ public class AIFlightHandler : MonoBehaviour
                 0f, 150000f);
 
             var FinalForce = Vector3.down * AdjustedGravity + Vector3.up * UpLift;
-            SelfRigidbody.AddForce(Vector3.down * AdjustedGravity + Vector3.up * UpLift, ForceMode.Force);
+            SelfRigidbody.AddForce(FinalForce, ForceMode.Force);
         }
     }
 
