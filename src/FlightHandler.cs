@@ -940,8 +940,8 @@ public class FlightHandler : MonoBehaviour
                 // linearly to 0 as |pitch| approaches that limit.
                 if (PitchMaxRotation < 90)
                 {
-                    NewAngularVelocity *= (!IsAltatitudeFixKicking && PitchDegrees < 0 ? 1.0f - Mathf.Clamp01(Mathf.Abs(PitchDegrees) / (float)PitchMaxRotation) : 1);
-                    NewAngularVelocity *= (IsAltatitudeFixKicking && PitchDegrees > 0 ? 1.0f - Mathf.Clamp01(Mathf.Abs(PitchDegrees) / (float)PitchMaxRotation) : 1);
+                    NewAngularVelocity *= (!IsAltatitudeFixKicking && PitchDegrees < 0 ? 1.0f - Mathf.Clamp01(Mathf.Abs(PitchDegrees) / PitchMaxRotation) : 1);
+                    NewAngularVelocity *= (IsAltatitudeFixKicking && PitchDegrees > 0 ? 1.0f - Mathf.Clamp01(Mathf.Abs(PitchDegrees) / PitchMaxRotation) : 1);
                 }
                 // Below a third of MaxSpeed an extra pitch term is added with factor (1 − 3p) / 2.
                 // For example, p = 0.2 gives 0.2, and p = 0.333 gives 0.
@@ -974,7 +974,7 @@ public class FlightHandler : MonoBehaviour
         {
             // Yaw follows bank. A roll of −RollMax gives +TurnSpeed and +RollMax gives −TurnSpeed,
             // plus the malfunction pull.
-            NextAngularVelocity += Quaternion.identity * (Vector3.up * TurnSpeed * (-((float)RollDegrees / (float)RollMaxRotation) + MalfunctionVal)); //Correct the direction of the player while rolling.
+            NextAngularVelocity += Quaternion.identity * (Vector3.up * TurnSpeed * (-(RollDegrees / RollMaxRotation) + MalfunctionVal)); //Correct the direction of the player while rolling.
         }
         else //Otherwise we are upside down, don't do spinning direction correction.
         {
@@ -1370,7 +1370,7 @@ public class FlightHandler : MonoBehaviour
             if (FM.IsDrivingGearForward)
             {
                 // Lift is only applied in forward gear.
-                SelfRigidbody.AddForce((Vector3.down * AntiGravityFallingForce) + (Vector3.up * AntiGravityForce), ForceMode.Force);
+                SelfRigidbody.AddForce(FinalGravityForceAdjust, ForceMode.Force);
             }
         }
     }
@@ -1385,8 +1385,7 @@ public class FlightHandler : MonoBehaviour
         SelfRigidbody.transform.rotation = Rotation;
         RaycastHit WheelColliderHitInfo;
         bool FoundHeight = false;
-        // Despite the name, the lowest candidate height is kept.
-        float HighestHeight = float.MaxValue;
+        float LowestHeight = float.MaxValue;
         for (int i = 0; i < WheelMeshColliders.Count; i++)
         {
             if (Physics.Raycast((WheelMeshColliders[i].transform.position + (Vector3.up * 250)), Vector3.down, out WheelColliderHitInfo, 500, FM.GroundLayerMask))
@@ -1396,9 +1395,9 @@ public class FlightHandler : MonoBehaviour
                 // wheel's vertical offset from the body.
                 NewHeight += WheelMeshColliders[i].bounds.size.y;
                 NewHeight += Mathf.Abs(SelfRigidbody.transform.position.y - WheelMeshColliders[i].transform.position.y);
-                if (NewHeight < HighestHeight)
+                if (NewHeight < LowestHeight)
                 {
-                    HighestHeight = NewHeight;
+                    LowestHeight = NewHeight;
                     FoundHeight = true;
                 }
             }
@@ -1414,19 +1413,19 @@ public class FlightHandler : MonoBehaviour
                     float NewHeight = WheelColliderHitInfo.point.y;
                     NewHeight += AlternativeColliderTransforms[i].GetComponent<MeshFilter>().mesh.bounds.size.y;
                     NewHeight += Mathf.Abs(SelfRigidbody.transform.position.y - AlternativeColliderTransforms[i].transform.position.y);
-                    if (NewHeight < HighestHeight)
+                    if (NewHeight < LowestHeight)
                     {
-                        HighestHeight = NewHeight;
+                        LowestHeight = NewHeight;
                     }
                 }
             }
         }
-        HighestHeight += Physics.defaultContactOffset; // To remove collisions with the runway.
+        LowestHeight += Physics.defaultContactOffset; // To remove collisions with the runway.
         // Without any hit the value stays near float.MaxValue and the plane keeps the given
         // Position.
-        if (HighestHeight < float.MaxValue)
+        if (LowestHeight < float.MaxValue)
         {
-            SelfRigidbody.transform.position = new Vector3(Position.x, HighestHeight, Position.z); //Center the plane on the runway so it appears correct, forget hit distance as this looks correct.
+            SelfRigidbody.transform.position = new Vector3(Position.x, LowestHeight, Position.z); //Center the plane on the runway so it appears correct, forget hit distance as this looks correct.
         }
     }
     /// <summary>
@@ -1476,7 +1475,7 @@ public class FlightHandler : MonoBehaviour
                     {
                         // The water collected scales with the size of the wheel collision list and
                         // the frame time.
-                        WaterSprayerManager.Instance.CollectWater((float)WheelCollisions.Count * Time.deltaTime);
+                        WaterSprayerManager.Instance.CollectWater(WheelCollisions.Count * Time.deltaTime);
                     }
                     break;
                 }
@@ -1634,7 +1633,7 @@ public class FlightHandler : MonoBehaviour
                 {
                     if (PlaneManager.Instance.Planes[PlaneManager.Instance.CurrentPlane].IsSeaPlane)
                     {
-                        WaterSprayerManager.Instance.CollectWater((float)WheelCollisions.Count * Time.deltaTime);
+                        WaterSprayerManager.Instance.CollectWater(WheelCollisions.Count * Time.deltaTime);
                     }
                     break;
                 }
