@@ -1683,7 +1683,7 @@ public class FlightHandler : MonoBehaviour
                                     "have bonus stars.[-][/c]\nCollect them and you'll earn an extra star at the end of the " +
                                     "flight! (Allowing you to earn up to 3 stars!)", buttonTitle: "Tap to continue!", isPersistent: true);
                                 MessageLogManager.Instance.AddMessage("Bonus star collected!", MessageLogManager.MessageType.Success);
-                                MinimapManager.Instance.SetMarkerState(MinimapManager.MarkerType.Collectable, MinimapManager.MarkerStates.Disabled, instanceID: 0);
+                                MinimapManager.Instance.SetMarkerState(MinimapManager.MarkerType.Collectable, MinimapManager.MarkerStates.Disabled, Index: 0);
                             }
                             break;
                         case CollectableHandler.CollectableType.Ring:
@@ -1744,7 +1744,7 @@ public class FlightHandler : MonoBehaviour
                                     GoogleAnalytics.Instance.LogEvent("Ring Collection Milestones", "100 rings collected", "CLIENT_ID");
                                 }
                                 int RingID = CollisionObj.GetComponent<CollectableHandler>().RingID;
-                                MinimapManager.Instance.SetMarkerState(MinimapManager.MarkerType.Collectable, MinimapManager.MarkerStates.Disabled, instanceID: RingID);
+                                MinimapManager.Instance.SetMarkerState(MinimapManager.MarkerType.Collectable, MinimapManager.MarkerStates.Disabled, Index: RingID);
                                 MessageLogManager.Instance.AddMessage("Ring collected! (" + SaveDataManager.Instance.PlayerAnalytics.TotalRingsCollected + " / 100)", MessageLogManager.MessageType.Success, true);
                             }
                             break;

@@ -234,9 +234,9 @@ public class MinimapManager : MonoBehaviour
         }
     }
 
-    public void SetMarkerState(MarkerType Type, MarkerStates State, int instanceID)
+    public void SetMarkerState(MarkerType Type, MarkerStates State, int Index)
     {
-        MarkerData Marker = GetMarker(Type, instanceID);
+        MarkerData Marker = GetMarker(Type, Index);
         if (Marker != null)
             Marker.State = State;
     }

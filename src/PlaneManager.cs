@@ -155,7 +155,7 @@ public class PlaneManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Every plane gets a white, unlocked, free icon with its short name in lower case; the
+	/// Every plane gets a white, undiscounted, usable icon with its short name in lower case; the
 	/// timestamp is not read.
 	/// </summary>
 	public void CalculatePlaneIconInfo (long Timestamp, int PlaneID, GameObject PlaneSelectIcon)
@@ -163,14 +163,14 @@ public class PlaneManager : MonoBehaviour
 		Color TempColor = Color.white;
 		string TempIcon = Planes [PlaneID].IconSpriteName;
 		string TempPlaneName = Planes [PlaneID].PlaneShortName.ToLower ();
-		bool IsLocked = false;
+		bool IsDiscounted = false;
 
-		int TempPrice = 0;
+		int DiscountAmount = 0;
 
-		bool SetKinematic = true;
+		bool IsUsable = true;
 
 		PlaneSelectIcon.GetComponent<PlaneSelectIconDataHandler> ().SetValues (PlaneID, TempColor,
-			TempIcon, TempPlaneName, IsLocked, Planes[PlaneID].PlaneSelectModel, SetKinematic, TempPrice);
+			TempIcon, TempPlaneName, IsDiscounted, Planes[PlaneID].PlaneSelectModel, IsUsable, DiscountAmount);
 	}
 
 	public void HideAllPlaneSelectPlanes ()
