@@ -62,14 +62,12 @@ public class MessageLogManager : MonoBehaviour
 
     private string ColorToHex(Color32 RGB)
     {
-        string HexColor = RGB.r.ToString("X2") + RGB.g.ToString("X2") + RGB.b.ToString("X2");
-        return HexColor;
+        return RGB.r.ToString("X2") + RGB.g.ToString("X2") + RGB.b.ToString("X2");
     }
 
     private string AlphaToHex(float Alpha)
     {
-        string HexString = Mathf.RoundToInt(Alpha * 255f).ToString("X2");
-        return HexString;
+        return Mathf.RoundToInt(Alpha * 255f).ToString("X2");
     }
 
     void Update()

@@ -76,7 +76,7 @@ public class SaveDataManager : MonoBehaviour
 
 	public void SaveSingle(SaveDataTypes Type)
 	{
-		object Data = (Type == SaveDataTypes.SavedData_Analytics) ? (object)PlayerAnalytics : PlayerSettings;
+		object Data = (Type == SaveDataTypes.SavedData_Analytics) ? PlayerAnalytics : PlayerSettings;
 
 		PlayerPrefs.SetString(Type.ToString(), JsonUtility.ToJson(Data));
 		PlayerPrefs.Save();

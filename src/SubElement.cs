@@ -16,7 +16,7 @@ public class SubElement {
 
 	public Color colorFinal = Color.white;
 
-	public Vector3 offset = (Vector3)Vector2.zero;
+	public Vector3 offset = Vector3.zero;
 
 	public float random = 0.5f;
 
