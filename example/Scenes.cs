@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Action = MenuButtonHandler.ButtonAction;
+using ButtonAction = MenuButtonHandler.ButtonAction;
 using Option = OptionsButtonManager.ButtonAction;
 
 public static partial class Scenes
@@ -46,7 +46,7 @@ public static partial class Scenes
 	}
 
 	/// <summary>A button: named after its action, with a collider for the taps and a MenuButtonHandler.</summary>
-	static MenuButtonHandler Button(GameObject parent, Action action)
+	static MenuButtonHandler Button(GameObject parent, ButtonAction action)
 	{
 		GameObject g = Go(action.ToString(), parent);
 		Box(g, 100, 40, 1);
@@ -155,12 +155,12 @@ public static partial class Scenes
 		GameObject Screen(MenuScreenManager.ScreenNames n) => screens.Screens[(int)n];
 
 		topBar = Go("TopBar", ui);
-		Button(topBar, Action.StarsTotalClicked);
-		ringsButton = Button(topBar, Action.RingTotalClicked).gameObject;
+		Button(topBar, ButtonAction.StarsTotalClicked);
+		ringsButton = Button(topBar, ButtonAction.RingTotalClicked).gameObject;
 
 		// Intro, with the plane select list
 		introScreen = Screen(MenuScreenManager.ScreenNames.Intro);
-		foreach (Action a in new[] { Action.IntroPlay, Action.IntroMoreGames, Action.Options, Action.GiveFeedback, Action.ExplainCashPerStar })
+		foreach (ButtonAction a in new[] { ButtonAction.IntroPlay, ButtonAction.IntroMoreGames, ButtonAction.Options, ButtonAction.GiveFeedback, ButtonAction.ExplainCashPerStar })
 			Button(introScreen, a);
 		GameObject select = Go("PlaneSelect", introScreen);
 		planeIconContainer = Go("PlaneIcons", select);
@@ -168,20 +168,20 @@ public static partial class Scenes
 		centerOnChild = Add<UICenterOnChild>(planeIconContainer);
 		autoScroll = Add<AutoScrollUntilTouched>(select);
 		autoScroll.TargetScrollBar = Add<UIScrollBar>(Go("PlaneScrollBar", select));
-		rightInfo = Add<RightPlaneInfoHandler>(Button(select, Action.RightPlaneSelectButton).gameObject);
+		rightInfo = Add<RightPlaneInfoHandler>(Button(select, ButtonAction.RightPlaneSelectButton).gameObject);
 
 		Label(Screen(MenuScreenManager.ScreenNames.Loading), "LoadingLabel", "Loading mission..");
 
 		// Ingame: the cockpit buttons and readouts
 		ingameScreen = Screen(MenuScreenManager.ScreenNames.Ingame);
-		StateButton(Action.EngineToggle, ButtonStateHandler.ButtonType.Engine, "EngineIcon", null);
-		StateButton(Action.LandingGearToggle, ButtonStateHandler.ButtonType.LandingGear, "GearIcon", null);
-		StateButton(Action.ReverseToggle, ButtonStateHandler.ButtonType.DrivingGear, null, "DriveGearLabel");
-		StateButton(Action.ToggleDoubleSpeed, ButtonStateHandler.ButtonType.DoubleSpeed, "SpeedIcon", "SpeedLabel");
-		specialButton = StateButton(Action.ToggleSpecial, ButtonStateHandler.ButtonType.Special, null, "SpecialLabel");
-		foreach (Action a in new[] { Action.NextCamera, Action.MinimapZoomIn, Action.MinimapZoomOut, Action.GameHelp, Action.UnFreezePlane, Action.DebugThunder, Action.DebugSunny, Action.DebugToggleNewCam })
+		StateButton(ButtonAction.EngineToggle, ButtonStateHandler.ButtonType.Engine, "EngineIcon", null);
+		StateButton(ButtonAction.LandingGearToggle, ButtonStateHandler.ButtonType.LandingGear, "GearIcon", null);
+		StateButton(ButtonAction.ReverseToggle, ButtonStateHandler.ButtonType.DrivingGear, null, "DriveGearLabel");
+		StateButton(ButtonAction.ToggleDoubleSpeed, ButtonStateHandler.ButtonType.DoubleSpeed, "SpeedIcon", "SpeedLabel");
+		specialButton = StateButton(ButtonAction.ToggleSpecial, ButtonStateHandler.ButtonType.Special, null, "SpecialLabel");
+		foreach (ButtonAction a in new[] { ButtonAction.NextCamera, ButtonAction.MinimapZoomIn, ButtonAction.MinimapZoomOut, ButtonAction.GameHelp, ButtonAction.UnFreezePlane, ButtonAction.DebugThunder, ButtonAction.DebugSunny, ButtonAction.DebugToggleNewCam })
 			Button(ingameScreen, a);
-		respawnButton = Button(ui, Action.ResetAndFreezePlane).gameObject; // stays over the Fail screen
+		respawnButton = Button(ui, ButtonAction.ResetAndFreezePlane).gameObject; // stays over the Fail screen
 		respawnButton.SetActive(false);
 		GameObject leverObj = Go("ThrottleLever", ingameScreen);
 		Box(leverObj, 80, 300, 1);
@@ -215,12 +215,12 @@ public static partial class Scenes
 		fr.PilotRatingLabel = Label(review, "PilotRating");
 		fr.FeedbackLabel = Label(review, "FeedbackList");
 		success.SelfFlightReview = fr;
-		Button(pass, Action.CompleteReturnToMenu);
+		Button(pass, ButtonAction.CompleteReturnToMenu);
 
 		GameObject fail = Screen(MenuScreenManager.ScreenNames.Fail);
 		reasonLabel = Label(fail, "FailReason");
 		tipsLabel = Label(fail, "FailTip");
-		foreach (Action a in new[] { Action.RetryLevel, Action.RetryLevelRandomPlane, Action.QuitLevelToMenu })
+		foreach (ButtonAction a in new[] { ButtonAction.RetryLevel, ButtonAction.RetryLevelRandomPlane, ButtonAction.QuitLevelToMenu })
 			Button(fail, a);
 
 		// Options: a button per setting, in groups; one active per quality and control group
@@ -230,12 +230,12 @@ public static partial class Scenes
 		OptionGroup(true, Option.SetQualityHigh, Option.SetQualityMedium, Option.SetQualityLow);
 		OptionGroup(true, Option.SetTiltControls, Option.SetButtonControls);
 		OptionGroup(false, Option.ToggleBatterySave);
-		Button(optionsScreen, Action.ClearSaveData);
-		Button(optionsScreen, Action.Back);
+		Button(optionsScreen, ButtonAction.ClearSaveData);
+		Button(optionsScreen, ButtonAction.Back);
 		GameObject hd = Go("HDMap", optionsScreen);
 		SetHDMapButtonState hdState = Add<SetHDMapButtonState>(hd);
-		hdState.DownloadButton = Button(hd, Action.DownloadHDMap).gameObject;
-		hdState.RemoveButton = Button(hd, Action.RemoveHDMap).gameObject;
+		hdState.DownloadButton = Button(hd, ButtonAction.DownloadHDMap).gameObject;
+		hdState.RemoveButton = Button(hd, ButtonAction.RemoveHDMap).gameObject;
 		GameObject scroll = Go("OptionsScrollBar", optionsScreen);
 		OptionsScrollDownAnalytics scrollAnalytics = Add<OptionsScrollDownAnalytics>(scroll);
 		scrollAnalytics.SelfScrollBar = Add<UIScrollBar>(scroll);
@@ -243,13 +243,13 @@ public static partial class Scenes
 
 		// Pause (with the plane strength setting and the memory readout), back screen, control selection
 		pauseScreen = Screen(MenuScreenManager.ScreenNames.PauseScreen);
-		foreach (Action a in new[] { Action.ResumeGame, Action.GameHelp, Action.Options, Action.QuitLevelToMenu, Action.LowerPlaneStrengthMultiplier, Action.RaisePlaneStrengthMultiplier })
+		foreach (ButtonAction a in new[] { ButtonAction.ResumeGame, ButtonAction.GameHelp, ButtonAction.Options, ButtonAction.QuitLevelToMenu, ButtonAction.LowerPlaneStrengthMultiplier, ButtonAction.RaisePlaneStrengthMultiplier })
 			Button(pauseScreen, a);
 		Add<DisplayStrengthMultiplier>(Label(pauseScreen, "PlaneStrength").gameObject);
 		Add<DebugInfo>(Label(pauseScreen, "MemoryInfo").gameObject);
-		foreach (Action a in new[] { Action.BackscreenYes, Action.BackscreenNo, Action.BackscreenRate })
+		foreach (ButtonAction a in new[] { ButtonAction.BackscreenYes, ButtonAction.BackscreenNo, ButtonAction.BackscreenRate })
 			Button(Screen(MenuScreenManager.ScreenNames.Backscreen), a);
-		foreach (Action a in new[] { Action.SetButtonControls, Action.SetTiltControls })
+		foreach (ButtonAction a in new[] { ButtonAction.SetButtonControls, ButtonAction.SetTiltControls })
 			Button(Screen(MenuScreenManager.ScreenNames.ControlSelection), a);
 
 		// The on-screen joystick, shown in game for button controls
@@ -260,7 +260,7 @@ public static partial class Scenes
 		Add<Joystick_NGUI>(stick).StickObject = Go("Stick", stick);
 	}
 
-	static MenuButtonHandler StateButton(Action action, ButtonStateHandler.ButtonType type, string icon, string label)
+	static MenuButtonHandler StateButton(ButtonAction action, ButtonStateHandler.ButtonType type, string icon, string label)
 	{
 		MenuButtonHandler b = Button(ingameScreen, action);
 		ButtonStateHandler s = Add<ButtonStateHandler>(b.gameObject);
@@ -301,20 +301,20 @@ public static partial class Scenes
 	static void BuildPopups()
 	{
 		messagePopup = Popup("MessagePopup");
-		Button(messagePopup, Action.CloseMessagePopup);
+		Button(messagePopup, ButtonAction.CloseMessagePopup);
 		questionPopup = Popup("QuestionPopup");
-		Button(questionPopup, Action.QuestionPopupYes);
-		Button(questionPopup, Action.QuestionPopupNo);
+		Button(questionPopup, ButtonAction.QuestionPopupYes);
+		Button(questionPopup, ButtonAction.QuestionPopupNo);
 		ringPopup = Popup("RingPopup");
-		Button(ringPopup, Action.CloseRingPopup);
+		Button(ringPopup, ButtonAction.CloseRingPopup);
 		feedbackPopup = Popup("FeedbackPopup");
-		Button(feedbackPopup, Action.FeedbackContactButton);
-		Button(feedbackPopup, Action.CloseFeedbackPopup);
+		Button(feedbackPopup, ButtonAction.FeedbackContactButton);
+		Button(feedbackPopup, ButtonAction.CloseFeedbackPopup);
 		rewardPopup = Popup("RewardNotification");
-		Button(rewardPopup, Action.CloseRewardsNotify);
+		Button(rewardPopup, ButtonAction.CloseRewardsNotify);
 		downloadProgress = Popup("DownloadProgress");
 		invalidSave = Popup("InvalidSaveScreen");
-		Button(invalidSave, Action.ClearSaveData);
+		Button(invalidSave, ButtonAction.ClearSaveData);
 	}
 
 	/// <summary>The managers and their references to the screens, popups and world.</summary>
