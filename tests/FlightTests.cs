@@ -8,7 +8,7 @@ public class FlightTests
 {
 	static FlightManager FM => FlightManager.Instance;
 
-	// ---- jobs ----
+	// ---- what the player does ----
 
 	[Fact]
 	public void PlaneTakesOffAndRaisesItsGear()
@@ -216,10 +216,10 @@ public class FlightTests
 
 		Play.Do("drag ThrottleLever 0 " + (throttle - 100));
 		Assert.True(FM.IsOnGround);
-		// 51 frames of Lerp(percent, target, AccelerationSpeed x rate x 0.02).
+		// 51 frames of Lerp(percent, target, AccelerationSpeed x rate x deltaTime).
 		PlaneConfig config = FM.GetActivePlaneConfig();
 		float left = (Play.Plane.EnginePercent - target) / (before - target);
-		float rate = (1f - (float)Math.Pow(left, 1.0 / 51)) / (config.AccelerationSpeed * 0.02f);
+		float rate = (1f - (float)Math.Pow(left, 1.0 / 51)) / (config.AccelerationSpeed * Time.deltaTime);
 		float expected = (float)typeof(PlaneConfig).GetField(rateField).GetValue(config);
 		Assert.InRange(rate, expected * 0.9f, expected * 1.1f);
 	}

@@ -18,7 +18,7 @@ public class LevelTests
 		return ring;
 	}
 
-	// ---- jobs ----
+	// ---- what the player does ----
 
 	[Fact]
 	public void PlayLoadsALevelAndAsksForControls()

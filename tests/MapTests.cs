@@ -9,7 +9,7 @@ public class MapTests
 
 	static Transform Marker(string name) => Game.Find("Marker " + name).transform;
 
-	// ---- jobs ----
+	// ---- what the player does ----
 
 	[Fact]
 	public void MinimapMarkersFollowThePlaneAndTheZoom()

@@ -12,7 +12,7 @@ public class MenuTests : IDisposable
 
 	public void Dispose() => File.Delete(prefs);
 
-	// ---- jobs ----
+	// ---- what the player does ----
 
 	[Fact]
 	public void StartLoadsTheMenuWithMusic()
@@ -34,8 +34,8 @@ public class MenuTests : IDisposable
 		Play.Start(prefs);
 		Play.Do("tap Options", "tap SetQualityLow", "tap ToggleSound", "tap SetTiltControls");
 
-		string screen = Play.Start(prefs);
-		screen = Play.Do("tap Options");
+		Play.Start(prefs);
+		string screen = Play.Do("tap Options");
 
 		Assert.Contains("SetQualityLow(on)", screen);
 		Assert.Contains("SetQualityHigh(off)", screen);

@@ -19,7 +19,7 @@ namespace UnityEngine
 		public static void Step() { Engine.Step(); }
 		public static void Run(float seconds)
 		{
-			int frames = (int)Math.Round(seconds / 0.02f);
+			int frames = (int)Math.Round(seconds / Time.unscaledDeltaTime);
 			for (int i = 0; i < frames && !QuitRequested; i++) Engine.Step();
 		}
 		public static bool QuitRequested { get; internal set; }
